@@ -13,7 +13,6 @@ namespace SoldeVex.PriveBex.Business.ORM
 {
     public partial class ORM
     {
-        private static ORM instance = null;
 
         #region Personal Managemrent
 
@@ -138,7 +137,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         // an SQL string literal. The query depends only on objectClass, so it
                         // returns the same result on every row.
                         string strSQLObjectClass = $@" SELECT DISTINCT SUBSTRING(RelationStructureCode,1,2) AS ObjectClassGroup FROM PCMEPORMRELSTRPAT WITH(NOLOCK)  WHERE RelationObjectClass = '{objectClass.Replace("'", "''")}' AND RelationDirectory = 'A' AND RelationType = '001' ";
-                        var objectClassGroupDic = db.GetDataDictionaryByQuery(strSQLObjectClass, ref strSQLDataNew).FirstOrDefault();
+                        var objectClassGroupDic = db.GetDataDictionaryByQuery(strSQLObjectClass, out strSQLDataNew).FirstOrDefault();
                         if (objectClassGroupDic != null)
                         {
                             objectClassGroup = objectClassGroupDic["ObjectClassGroup"].ToString();

@@ -1,17 +1,9 @@
 using SoldeVex.PriveBex.Business.AuthorizationObject;
 using SoldeVex.PriveBex.Business.Budget;
-using SoldeVex.PriveBex.Business.MenuInner;
 using SoldeVex.PriveBex.Common;
-using SoldeVex.PriveBex.Core.ExportImportExcel.Excel;
-using SoldeVex.PriveBex.Core.ExportImportExcel.ExcelColumn;
 using SoldeVex.PriveBex.Core.Util;
 using SoldeVex.PriveBex.Data.Access;
 using SoldeVex.PriveBex.Data.Core;
-using SoldeVex.PriveBex.Data.Element.AuditData;
-using SoldeVex.PriveBex.Data.Element.Common;
-using SoldeVex.PriveBex.Data.Element.PersonalData;
-using SoldeVex.PriveBex.Data.Element.Services;
-using SoldeVex.PriveBex.Data.Element.Structure;
 using System;
 using System.Collections.Generic;
 using System.Configuration;

@@ -7,7 +7,6 @@ using System.Data;
 using System.Configuration;
 using SoldeVex.PriveBex.Data.Access;
 using SoldeVex.PriveBex.Core.Util;
-using SoldeVex.PriveBex.Core.Util.Common;
 
 namespace SoldeVex.PriveBex.Business.ORM
 {

@@ -1,14 +1,10 @@
 using SoldeVex.PriveBex.Business.AuthorizationObject;
 using SoldeVex.PriveBex.Common;
-using SoldeVex.PriveBex.Core.Application.Core;
 using SoldeVex.PriveBex.Core.Application.Message;
 using SoldeVex.PriveBex.Data;
 using SoldeVex.PriveBex.Data.Access;
 using SoldeVex.PriveBex.Data.Core;
-using SoldeVex.PriveBex.Data.Core.Common;
-using SoldeVex.PriveBex.Data.Core.Structure;
 using SoldeVex.PriveBex.Data.Element;
-using SoldeVex.PriveBex.Data.General;
 using SoldeVex.PriveBex.Core.Util;
 using System;
 using System.Collections.Generic;
@@ -150,13 +146,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                 data = k;
             }
             return mr;
-        }
-
-        private static string EscapeSqlLiteral(string value)
-        {
-            // Doubles single quotes so a value can sit inside a quoted SQL literal; null passes
-            // through unchanged.
-            return value == null ? null : value.Replace("'", "''");
         }
 
         /// <summary>

@@ -355,11 +355,6 @@ namespace SoldeVex.PriveBex.Business.ORM
             return OrmObject;
         }
 
-        private static string EscapeSqlLiteral(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
-        }
-
         public List<ObjectTree> GetObjectORMByPeriod(string @class, string @object, string tree_struct_code, string sdate, string edate, string Token, ref string errorMessage)
         {
             List<ObjectTree> data = new List<ObjectTree>();

@@ -5,7 +5,6 @@ using SoldeVex.PriveBex.Data.Access;
 using SoldeVex.PriveBex.Data.Core;
 using SoldeVex.PriveBex.Business.ORM;
 using SoldeVex.PriveBex.Core.Util;
-using SoldeVex.PriveBex.Common.Data;
 using SoldeVex.PriveBex.Business.AuthorizationObject;
 
 namespace SoldeVex.PriveBex.Business.ORM

@@ -257,7 +257,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     DbParameter[] outArg = new DbParameter[] { };
 
                     DbAccess dBHelper = new DbAccess(config.DatabaseType, config.Server, config.Database, config.User, config.Password);
-                    var getData = dBHelper.ExecuteToDictionary(arg1, out outArg, SearchValue, out strError);
+                    var getData = dBHelper.ExecuteToDictionary(arg1, ref outArg, SearchValue, ref strError);
 
                     if (getData.Count() > 0)
                     {
@@ -287,7 +287,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                            AND Position = '" + EscapeSqlValue(item.ObjectId) + @"'
                                            AND EmployeeStatus NOT IN (" + emp_stat_code + " )";
 
-                    var getDatapa02 = dBHelper.ExecuteToDictionary(arg1, out outArg, queryPa02, out strError).ToList().Count;
+                    var getDatapa02 = dBHelper.ExecuteToDictionary(arg1, ref outArg, queryPa02, ref strError).ToList().Count;
 
                     if (getDatapa02 == 0)
                     {
@@ -468,11 +468,6 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
 
             return SolreraResult;
-        }
-
-        private static string EscapeSqlValue(string value)
-        {
-            return value == null ? null : value.Replace("'", "''");
         }
     }
 }

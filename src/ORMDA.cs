@@ -9,9 +9,6 @@ namespace SoldeVex.PriveBex.Business.ORM
     using Data.Core;
     using System.Configuration.Provider;
     using Data.Element;
-    using ExportImportExcel;
-    using BudgetBusiness;
-    using Application.Message;
     using Core.Util;
     using AuthorizationObject;
     using Common;

@@ -1,10 +1,7 @@
 using SoldeVex.PriveBex.Common;
 using System;
-using SoldeVex.PriveBex.Core.Util.Security;
 using SoldeVex.PriveBex.Data.Access;
-using SoldeVex.PriveBex.Data.Core.Engine;
 using SoldeVex.PriveBex.Data.Element;
-using SoldeVex.PriveBex.Data.Element.ErrorHandling;
 using System.Collections.Generic;
 using System.Data;
 using SoldeVex.PriveBex.Business.Budget;

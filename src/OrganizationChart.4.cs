@@ -15,23 +15,6 @@ namespace SoldeVex.PriveBex.Business.ORM
 {
     public partial class OrganizationChart : IOrganizationChart
     {
-        #region SINGLETON PATTERN
-        private static OrganizationChart instance = null;
-        private IDatabase db;
-
-        private string TableCustOrgLevelColor;
-        private string TemplateSetting;
-        private string TableCustOrgSetting;
-        private string folder;
-
-        public static OrganizationChart Instance
-        {
-            get
-            {
-                return instance;
-            }
-        }
-        #endregion
         public SolreraResult GenerateItemChart(string StartDate, string EndDate, string ObjectID, string Template, bool Download, string param_layer, string Staff, string Token)
         {
             SolreraResult result = new SolreraResult();

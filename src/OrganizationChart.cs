@@ -1,13 +1,8 @@
 using SoldeVex.PriveBex.Business.Budget;
-using SoldeVex.PriveBex.Common.FunctionSupport;
-using SoldeVex.PriveBex.Common.ListObjValue;
-using SoldeVex.PriveBex.Common.ValueType;
-using SoldeVex.PriveBex.Common.VO;
 using SoldeVex.PriveBex.Data.Access;
 using SoldeVex.PriveBex.Data.Element;
 using SoldeVex.PriveBex.Core.Util;
 using SoldeVex.PriveBex.Core.ExportImportExcel;
-using MessageStore = SoldeVex.PriveBex.Core.Application.Message.MessageStore;
 using System.IO;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
