@@ -206,7 +206,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                 if (employeeRelExt.Count > 0)
                 {
-                    List<PHRRC0001> AppMd1 = instance.GetPHRRC0001(keyDate);
+                    List<PHRRC0001> AppMd1 = instance.GetPHRRC0001(now8);
                     ObjTreeEmployeeRel = employeeRelExt.SelectMany(x => AppMd1, (x, y) => new { x, y })
                                 .Where(a => a.x.RelationshipObject == a.y.EmployeeID
                                          && a.y.StartDate.CompareTo(now8) <= 0
@@ -341,7 +341,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     }
                     // The position is vacant when no assignment row valid on keyDate has a status
                     // outside that list. One such row makes it occupied.
-                    string queryVacantPost = "SELECT  *   FROM    dbo.PHRPA0002   WHERE   StartDate <= '" + EscapeSqlValue(keyDate) + "'           AND EndDate >= '" + EscapeSqlValue(keyDate) + "'           AND Position = '" + EscapeSqlValue(item.ObjectId) + "'           AND EmployeeStatus NOT IN (" + emp_status_pending + " )";
+                    string queryVacantPost = "SELECT  *   FROM    dbo.PHRPA0002   WHERE   StartDate <= '" + EscapeSqlValue(now8) + "'           AND EndDate >= '" + EscapeSqlValue(now8) + "'           AND Position = '" + EscapeSqlValue(item.ObjectId) + "'           AND EmployeeStatus NOT IN (" + emp_status_pending + " )";
                     var resVacantPost = dbAccess.ExecuteToDictionary(inParams, ref outParams, queryVacantPost, ref error);
                     if (resVacantPost.Count() == 0)
                     {

@@ -75,7 +75,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                         if (pt.ObjectType == "O")
                         {
-                            pt.CostCenter = GetCostCenter(pt.ParObjectId, "O", now8);
+                            pt.CostCenter = GetCostCenter(pt.ObjectId, "O", now8);
                         }
 
                         if (!string.IsNullOrEmpty(@object))

@@ -279,9 +279,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                     if (temp.ObjectType == "O")
                     {
-                        // ParObjectId was set to empty just above, so the cost center is looked up
-                        // with an empty object ID.
-                        temp.CostCenter = GetCostCenter(temp.ParObjectId, "O", today);
+                        temp.CostCenter = GetCostCenter(temp.ObjectId, "O", keyStartDate);
                     }
 
                     // With an object given, its children replace the root in the result; without

@@ -73,7 +73,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     var moveType = db.GetData("PCMEPGENPARAM", conds).FirstOrDefault();
                     string terminate = moveType["Value1"].ToString();
                     conds.Clear();
-                    var rows = qryraw.Where(x => x["ObjectID"].ToString() == ObjectID).FirstOrDefault();
+                    var rows = qryraw.Where(x => string.IsNullOrEmpty(ObjectID) || x["ObjectID"].ToString() == ObjectID).FirstOrDefault();
                     object e_id = rows["RelationshipObject"];
 
                     conds.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = e_id });

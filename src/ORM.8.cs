@@ -94,7 +94,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         {
                             // ParObjectId is always "" for a root node at this point, so the cost
                             // centre lookup is keyed on an empty parent id.
-                            data.CostCenter = GetCostCenter(data.ParObjectId, "O", StartDate);
+                            data.CostCenter = GetCostCenter(data.ObjectId, "O", StartDate);
 
                         }
 
@@ -335,19 +335,18 @@ namespace SoldeVex.PriveBex.Business.ORM
                         Operator = WhereClauseOperator.OpEqual,
                         TargetValue = empcode
                     });
-                    // The movement must start on or after StartDate and end on or before
-                    // StartDate, so only movements whose range brackets StartDate in that way can
-                    // match.
+                    // The movement must be valid on StartDate: it starts on or before it and ends
+                    // on or after it.
                     whereClause.Add(new WhereClause
                     {
                         FieldName = "StartDate",
-                        Operator = WhereClauseOperator.OpGreaterEqualThan,
+                        Operator = WhereClauseOperator.OpLowerEqualThan,
                         TargetValue = StartDate
                     });
                     whereClause.Add(new WhereClause
                     {
                         FieldName = "EndDate",
-                        Operator = WhereClauseOperator.OpLowerEqualThan,
+                        Operator = WhereClauseOperator.OpGreaterEqualThan,
                         TargetValue = StartDate
                     });
                     whereClause.Add(new WhereClause
@@ -391,13 +390,13 @@ namespace SoldeVex.PriveBex.Business.ORM
                             whereClause.Add(new WhereClause
                             {
                                 FieldName = "StartDate",
-                                Operator = WhereClauseOperator.OpGreaterEqualThan,
+                                Operator = WhereClauseOperator.OpLowerEqualThan,
                                 TargetValue = StartDate
                             });
                             whereClause.Add(new WhereClause
                             {
                                 FieldName = "EndDate",
-                                Operator = WhereClauseOperator.OpLowerEqualThan,
+                                Operator = WhereClauseOperator.OpGreaterEqualThan,
                                 TargetValue = StartDate
                             });
                             whereClause.Add(new WhereClause
