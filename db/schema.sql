@@ -250,9 +250,7 @@ CREATE TABLE PHRRC0001 (
 -- MPP additional (draft) vacancies
 CREATE TABLE PHRBUMPPADDVACANCY (
 	Organization VARCHAR(250) DEFAULT '',
-	Sequence VARCHAR(250) DEFAULT '',
-	StartDate VARCHAR(250) DEFAULT '',
-	EndDate VARCHAR(250) DEFAULT ''
+	Sequence VARCHAR(250) DEFAULT ''
 );
 
 -- chart templates

@@ -226,10 +226,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                     it.ParObjectId = "";
                     it.StartDate = item.StartDate;
                     it.EndDate = item.EndDate;
-                    // Counts are computed at the object's own start date, not at the key date.
-                    it.HeadCount = mpp.MPPHeadCount(item.StartDate, item.ObjectClass, item.ObjectID).Count().ToString();
-                    it.CountVacant = mpp.MPPVacant(item.StartDate, item.ObjectClass, item.ObjectID).Count().ToString();
-                    it.DraftVacant = mpp.MPPDraftVacant(item.StartDate, item.ObjectClass, item.ObjectID).Count().ToString();
+                    // Counts are computed at the key date.
+                    it.HeadCount = mpp.MPPHeadCount(keyDate8, item.ObjectClass, item.ObjectID).Count().ToString();
+                    it.CountVacant = mpp.MPPVacant(keyDate8, item.ObjectClass, item.ObjectID).Count().ToString();
+                    it.DraftVacant = mpp.MPPDraftVacant(keyDate8, item.ObjectClass, item.ObjectID).Count().ToString();
 
                     var phrcm = rPhrcm0001.Where(x => x.ObjectClass == item.ObjectClass).FirstOrDefault();
 
@@ -240,7 +240,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                     if (it.ObjectType == "O")
                     {
-                        it.CostCenter = GetCostCenter(it.ParObjectId , "O", keyDate8);
+                        it.CostCenter = GetCostCenter(it.ObjectId , "O", keyDate8);
                     }
 
                     // With a specific object requested, the children of each root are returned
@@ -262,7 +262,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         // class keeps the order GetNextRelObjectAsyncMPP returns.
                         if (@class == "CG")
                         {
-                            var n2 = nextChild.OrderBy(a => a.ObjectType);
+                            var n2 = nextChild.OrderByDescending(a => a.ObjectType);
                             rObj.AddRange(n2);
                         }
                         else if (@class == "O")

@@ -130,17 +130,15 @@ namespace SoldeVex.PriveBex.Business.ORM
                                           RelTypeToParent = a.x.RelationshipType,
                                           ParObjectId = objTree.ObjectId,
                                           ParObjectType = objTree.ObjectType,
-                                          StartDate = a.y.StartDate,
-                                          EndDate = a.y.EndDate,
+                                          StartDate = a.x.StartDate,
+                                          EndDate = a.x.EndDate,
                                       };
 
                     lst.AddRange(lstEmployee);
                 }
                 if (lsRelPosToHead.Count > 0)
                 {
-                    // Applicant records are read with keyDate itself, not now8, but the validity
-                    // filter below still uses now8.
-                    List<PHRRC0001> AppMd1 = instance.GetPHRRC0001(keyDate);
+                    List<PHRRC0001> AppMd1 = instance.GetPHRRC0001(now8);
 
                     var lstApplicant = from a in lsRelPosToHead.SelectMany(x => AppMd1, (x, y) => new { x, y })
                                        where a.x.RelationshipObject == a.y.EmployeeID && a.y.StartDate.CompareTo(now8) <= 0
@@ -158,8 +156,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                                            RelTypeToParent = a.x.RelationshipType,
                                            ParObjectId = objTree.ObjectId,
                                            ParObjectType = objTree.ObjectType,
-                                           StartDate = a.y.StartDate,
-                                           EndDate = a.y.EndDate
+                                           StartDate = a.x.StartDate,
+                                           EndDate = a.x.EndDate
                                        };
 
                     lst.AddRange(lstApplicant);
