@@ -408,8 +408,9 @@ namespace SoldeVex.PriveBex.Business.ORM
             {
                 //untuk Get All Data Export
                 IQueryString queryString = QueryFactory.Get();
-                string SqlStringExportORMMD = queryString.QuerySelectDataExportORMMasterData(tableName, periodSt, periodEnd, objStart, objEnd, createBy, createSt, createEnd, changeBy, changeSt, changeEnd, filter);
-                data = db.GetDataDictionaryByQuery(SqlStringExportORMMD, out strError).ToList();
+                DbParameter[] exportParameters = new DbParameter[0];
+                string SqlStringExportORMMD = queryString.QuerySelectDataExportORMMasterData(tableName, periodSt, periodEnd, objStart, objEnd, createBy, createSt, createEnd, changeBy, changeSt, changeEnd, filter, ref exportParameters);
+                data = db.GetDataDictionaryByQuery(SqlStringExportORMMD, out strError, exportParameters).ToList();
 
                 if (!string.IsNullOrWhiteSpace(strError))
                 {

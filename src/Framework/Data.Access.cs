@@ -60,8 +60,13 @@ namespace SoldeVex.PriveBex.Data.Access
 	{
 		public static IDatabase Create()
 		{
+			return new SqlDatabase(CreateAccess());
+		}
+
+		internal static DbAccess CreateAccess()
+		{
 			DataConfigSection config = ConfigurationManager.GetSection("SolreraDataAccess") as DataConfigSection;
-			return new SqlDatabase(new DbAccess(config.DatabaseType, config.Server, config.Database, config.User, config.Password));
+			return new DbAccess(config.DatabaseType, config.Server, config.Database, config.User, config.Password);
 		}
 	}
 
@@ -292,7 +297,7 @@ namespace SoldeVex.PriveBex.Data.Access
 		string QueryRootDescripton(string objectID, string startDate, string endDate);
 		string QueryGetPositionInUnit(string objectID, string startDate, string endDate);
 		string QueryGetUnitChild(string objectID, string startDate, string endDate);
-		string QuerySelectDataExportORMMasterData(string tableName, string periodSt, string periodEnd, string objStart, string objEnd, string createBy, string createSt, string createEnd, string changeBy, string changeSt, string changeEnd, string filter);
+		string QuerySelectDataExportORMMasterData(string tableName, string periodSt, string periodEnd, string objStart, string objEnd, string createBy, string createSt, string createEnd, string changeBy, string changeSt, string changeEnd, string filter, ref DbParameter[] parameters);
 	}
 
 	public static class QueryFactory
@@ -308,6 +313,50 @@ namespace SoldeVex.PriveBex.Data.Access
 		public string QueryRootDescripton(string objectID, string startDate, string endDate) { throw new NotImplementedException(); }
 		public string QueryGetPositionInUnit(string objectID, string startDate, string endDate) { throw new NotImplementedException(); }
 		public string QueryGetUnitChild(string objectID, string startDate, string endDate) { throw new NotImplementedException(); }
-		public string QuerySelectDataExportORMMasterData(string tableName, string periodSt, string periodEnd, string objStart, string objEnd, string createBy, string createSt, string createEnd, string changeBy, string changeSt, string changeEnd, string filter) { throw new NotImplementedException(); }
+
+		/// <summary>
+		/// The rows of a table (one the database has) valid in the period, in the ObjectID range, created
+		/// and changed by and between the given values, limited to the comma list of ObjectIDs in filter
+		/// (empty: none). An empty argument adds no filter.
+		/// </summary>
+		public string QuerySelectDataExportORMMasterData(string tableName, string periodSt, string periodEnd, string objStart, string objEnd, string createBy, string createSt, string createEnd, string changeBy, string changeSt, string changeEnd, string filter, ref DbParameter[] parameters)
+		{
+			string error;
+			IDatabase db = DatabaseFactory.Create();
+			DbParameter[] nameParameter = { new DbParameter { Name = "@p0", Value = tableName } };
+			Dictionary<string, object> table = db.GetDataDictionaryByQuery("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @p0", out error, nameParameter).FirstOrDefault();
+			if (table == null)
+				throw new ArgumentException("Unknown table " + tableName + ". " + error, "tableName");
+
+			List<WhereClause> where = new List<WhereClause>();
+			AddFilter(where, "EndDate", WhereClauseOperator.GreaterThanOrEqual, periodSt);
+			AddFilter(where, "StartDate", WhereClauseOperator.LessThanOrEqual, periodEnd);
+			AddFilter(where, "ObjectID", WhereClauseOperator.GreaterThanOrEqual, objStart);
+			AddFilter(where, "ObjectID", WhereClauseOperator.LessThanOrEqual, objEnd);
+			AddFilter(where, "CreateBy", WhereClauseOperator.Equal, createBy);
+			AddFilter(where, "CreateDate", WhereClauseOperator.GreaterThanOrEqual, createSt);
+			AddFilter(where, "CreateDate", WhereClauseOperator.LessThanOrEqual, createEnd);
+			AddFilter(where, "ChangeBy", WhereClauseOperator.Equal, changeBy);
+			AddFilter(where, "ChangeDate", WhereClauseOperator.GreaterThanOrEqual, changeSt);
+			AddFilter(where, "ChangeDate", WhereClauseOperator.LessThanOrEqual, changeEnd);
+			string sql = "SELECT * FROM " + SqlDatabase.QuoteName(table["TABLE_NAME"].ToString())
+				+ db.ConstructSQLQueryWhereClause(where, ref parameters);
+
+			List<DbParameter> values = parameters.ToList();
+			List<string> names = new List<string>();
+			foreach (string id in (filter ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				names.Add("@p" + values.Count);
+				values.Add(new DbParameter { Name = names.Last(), Value = id });
+			}
+			parameters = values.ToArray();
+			return sql + (where.Count == 0 ? " WHERE " : " AND ") + (names.Count == 0 ? "1 = 0" : "[ObjectID] IN (" + string.Join(", ", names) + ")");
+		}
+
+		private static void AddFilter(List<WhereClause> where, string field, WhereClauseOperator op, string value)
+		{
+			if (!string.IsNullOrEmpty(value))
+				where.Add(new WhereClause { FieldName = field, Operator = op, TargetValue = value });
+		}
 	}
 }

@@ -65,6 +65,7 @@ namespace SqlServerStandIn
 		{
 			sql = Regex.Replace(sql, @"\s+WITH\s*\(\s*NOLOCK\s*\)", "", Options);
 			sql = Regex.Replace(sql, @"\bdbo\.", "", Options);
+			sql = Regex.Replace(sql, @"\bINFORMATION_SCHEMA\.TABLES\b", "(SELECT name AS TABLE_NAME FROM sqlite_master WHERE type = 'table')", Options);
 			sql = Regex.Replace(sql, @"\bGetObjectChildAll\(\s*('(?:[^']|'')*')\s*,\s*('(?:[^']|'')*')\s*,\s*('(?:[^']|'')*')\s*,\s*('(?:[^']|'')*')\s*\)", ChildAll, Options);
 
 			// Table variables become temp tables.

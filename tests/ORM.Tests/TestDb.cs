@@ -14,7 +14,7 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 	/// </summary>
 	public abstract class TestDb
 	{
-		public const string File = "orm-test.db";
+		public const string DbFile = "orm-test.db";
 		public const string Token = "tok-1";
 		private static bool created;
 
@@ -23,9 +23,9 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 			SqlServerStandIn.SqlClientFactory.Register();
 			if (!created)
 			{
-				if (System.IO.File.Exists(File))
-					System.IO.File.Delete(File);
-				Run(System.IO.File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "db", "schema.sql")));
+				if (File.Exists(DbFile))
+					File.Delete(DbFile);
+				Run(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "db", "schema.sql")));
 				created = true;
 			}
 			foreach (string table in Tables())
@@ -87,7 +87,7 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 
 		private static SqliteConnection Open()
 		{
-			var connection = new SqliteConnection("Data Source=" + File);
+			var connection = new SqliteConnection("Data Source=" + DbFile);
 			connection.Open();
 			return connection;
 		}
