@@ -38,6 +38,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             StringBuilder OrganizationList = new StringBuilder();
 
             IQueryString sSQL = QueryFactory.Get();
+            DbParameter[] sqlParameters = null;
 
             int parent = 0;
             int parentreportline = 0;
@@ -149,7 +150,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 var qPosition = db.GetData("PHROM0002", wc).FirstOrDefault();
                 wc.Clear();
 
-                ObjectID = qPosition["RelationshipObject"].ToString();
+                if (qPosition != null) ObjectID = qPosition["RelationshipObject"].ToString();
             }
 
             //take last ID
@@ -162,15 +163,16 @@ namespace SoldeVex.PriveBex.Business.ORM
                 if (tempList.Count > 0)
                 {
                     var tempObject = tempList.Where(x => x.ObjectID == "O" + ObjectID).ToList().FirstOrDefault();
-                    styleDD = tempObject.ID;
+                    // A unit not yet on the chart hangs under the chart's root box.
+                    styleDD = tempObject != null ? tempObject.ID : 0;
                 }
             }
             try
             {
-                string sQRoot = sSQL.QueryRootDescripton(ObjectID, StartDate, EndDate);
+                string sQRoot = sSQL.QueryRootDescripton(ObjectID, StartDate, EndDate, ref sqlParameters);
                 string ErrorMessage = string.Empty;
 
-                var dsRoot = db.GetDataSetByQuery(false, sQRoot, ref ErrorMessage);
+                var dsRoot = db.GetDataSetByQuery(false, sQRoot, ref ErrorMessage, sqlParameters);
                 // Either a query error or no row for the unit leaves Root empty, and nothing is
                 // emitted for it.
                 if (!string.IsNullOrEmpty(ErrorMessage) || dsRoot.Tables[0].Rows.Count == 0)
@@ -192,8 +194,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                             color = l_color["Color"].ToString();
                         }
 
-                        sQRoot = sSQL.QueryGetPositionInUnit(ObjectID, StartDate, EndDate);
-                        var dsPosition = db.GetDataSetByQuery(false, sQRoot, ref ErrorMessage);
+                        sQRoot = sSQL.QueryGetPositionInUnit(ObjectID, StartDate, EndDate, ref sqlParameters);
+                        var dsPosition = db.GetDataSetByQuery(false, sQRoot, ref ErrorMessage, sqlParameters);
 
                         // When the position query reports an error, neither Root nor Annotations
                         // is assigned in this call.
@@ -292,7 +294,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
 
                                             var qactemployee = db.GetData("PHRPA0002", wc).FirstOrDefault();
-                                            if ((from c in qactemployee select c).Count() > 0)
+                                            if (qactemployee != null && (from c in qactemployee select c).Count() > 0)
                                             {
 
                                                 wc.Clear();
@@ -301,7 +303,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 wc.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = qActing["EmployeeID"].ToString() });
 
                                                 var qActing1 = db.GetData("PHRPA0001", wc).FirstOrDefault();
-                                                if ((from c in qActing1 select c).Count() > 0)
+                                                if (qActing1 != null && (from c in qActing1 select c).Count() > 0)
                                                 {
                                                     // The leading "* " marks an acting holder, and the
                                                     // ID and name are joined by "-" without spaces. The
@@ -320,11 +322,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     TitleText = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, TitleL)) ? JSONHelper.GetFieldValueAsString(dataRoot, TitleL) : JSONHelper.GetFieldValueAsString(dataPosition, TitleL);
                                     DescriptionText = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, DescriptionL)) ? JSONHelper.GetFieldValueAsString(dataRoot, DescriptionL) : JSONHelper.GetFieldValueAsString(dataPosition, DescriptionL);
                                     Custom1Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom1L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom1L);
-                                    Custom2Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom2L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom2L);
-                                    Custom3Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom3L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom3L);
-                                    Custom4Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom4L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom4L);
-                                    Custom5Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom5L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom5L);
-                                    Custom6Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom6L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom6L);
+                                    Custom2Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom2L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom2L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom2L);
+                                    Custom3Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom3L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom3L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom3L);
+                                    Custom4Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom4L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom4L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom4L);
+                                    Custom5Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom5L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom5L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom5L);
+                                    Custom6Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataPosition, Custom6L)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom6L) : JSONHelper.GetFieldValueAsString(dataPosition, Custom6L);
 
                                     // Download embeds each photo as base64 data in the script, so
                                     // the output works without the server. Otherwise the image is
@@ -350,7 +352,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             string picturename = "nophoto.gif";
                                             // An employee with no Picture value falls back to the
                                             // nophoto.gif entry in the file catalogue.
-                                            if (tempImg["Picture"].ToString() != "") { picturename = tempImg["Picture"].ToString(); }
+                                            if (tempImg != null && tempImg["Picture"].ToString() != "") { picturename = tempImg["Picture"].ToString(); }
 
                                             wEmp.Clear();
                                             wEmp.Add(new WhereClause() { FieldName = "FileName", Operator = WhereClauseOperator.Equal, TargetValue = picturename });
@@ -430,7 +432,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             wEmp.Add(new WhereClause() { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanAndEqual, TargetValue = StartDate });
                                             wEmp.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanAndEqual, TargetValue = EndDate });
                                             var tempImg = db.GetData("PHRPA0001", wEmp).FirstOrDefault();
-                                            if (tempImg["Picture"].ToString() != "")
+                                            if (tempImg != null && tempImg["Picture"].ToString() != "")
                                             {
                                                 // The picture name is percent-escaped so spaces, &
                                                 // or ? in a file name cannot break the query string.
@@ -475,8 +477,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     dPosition.ID = LastID;
                                     tempList.Add(dPosition);
 
-                                    // parent is the head box's ID. Every dashed connector drawn in
-                                    // this call starts from it.
+                                    // parent is the head box's ID. The head's dashed connectors
+                                    // start from it; a staff box's start from the staff box.
                                     parent = LastID;
                                     if (ReportingLine)
                                     {
@@ -679,7 +681,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 wc.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = qActing["EmployeeID"].ToString() });
 
                                                 var qActing1 = db.GetData("PHRPA0001", wc).FirstOrDefault();
-                                                if ((from c in qActing1 select c).Count() > 0)
+                                                if (qActing1 != null && (from c in qActing1 select c).Count() > 0)
                                                 {
                                                     title = "* " + qActing["EmployeeID"].ToString() + "-" + qActing1["FullName"].ToString();
                                                     EmployeeID = qActing["EmployeeID"].ToString();
@@ -693,11 +695,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     TitleText = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, TitleL)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, TitleL);
                                     DescriptionText = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, DescriptionL)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, DescriptionL);
                                     Custom1Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom1L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom1L);
-                                    Custom2Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom2L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom1L);
-                                    Custom3Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom3L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom1L);
-                                    Custom4Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom4L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom1L);
-                                    Custom5Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom5L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom1L);
-                                    Custom6Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom6L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom1L);
+                                    Custom2Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom2L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom2L);
+                                    Custom3Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom3L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom3L);
+                                    Custom4Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom4L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom4L);
+                                    Custom5Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom5L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom5L);
+                                    Custom6Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dataRoot, Custom6L)) ? "" : JSONHelper.GetFieldValueAsString(dataRoot, Custom6L);
 
                                     if (Download)
                                     {
@@ -710,7 +712,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             wEmp.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanAndEqual, TargetValue = EndDate });
                                             var tempImg = db.GetData("PHRPA0001", wEmp).FirstOrDefault();
                                             string picturename = "nophoto.gif";
-                                            if (tempImg["Picture"].ToString() != "") { picturename = tempImg["Picture"].ToString(); }
+                                            if (tempImg != null && tempImg["Picture"].ToString() != "") { picturename = tempImg["Picture"].ToString(); }
 
                                             wEmp.Clear();
                                             wEmp.Add(new WhereClause() { FieldName = "FileName", Operator = WhereClauseOperator.Equal, TargetValue = picturename });
@@ -786,7 +788,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             wEmp.Add(new WhereClause() { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanAndEqual, TargetValue = StartDate });
                                             wEmp.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanAndEqual, TargetValue = EndDate });
                                             var tempImg = db.GetData("PHRPA0001", wEmp).FirstOrDefault();
-                                            if (tempImg["Picture"].ToString() != "")
+                                            if (tempImg != null && tempImg["Picture"].ToString() != "")
                                             {
                                                 OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", "/Devt/GetFileData?FileName=" + Uri.EscapeDataString(tempImg["Picture"].ToString()) + "&download=false"));
                                             }
@@ -877,7 +879,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
 
                                                             var qactemployee = db.GetData("PHRPA0002", wc).FirstOrDefault();
-                                                            if ((from c in qactemployee select c).Count() > 0)
+                                                            if (qactemployee != null && (from c in qactemployee select c).Count() > 0)
                                                             {
 
                                                                 wc.Clear();
@@ -886,7 +888,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 wc.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = qActing["EmployeeID"].ToString() });
 
                                                                 var qActing1 = db.GetData("PHRPA0001", wc).FirstOrDefault();
-                                                                if ((from c in qActing1 select c).Count() > 0)
+                                                                if (qActing1 != null && (from c in qActing1 select c).Count() > 0)
                                                                 {
                                                                     title = "* " + qActing["EmployeeID"].ToString() + "-" + qActing1["FullName"].ToString();
                                                                 }
@@ -897,12 +899,12 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     //Title
                                                     TitleText = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, TitleS)) ? JSONHelper.GetFieldValueAsString(dataRoot, TitleS) : JSONHelper.GetFieldValueAsString(dEmp, TitleS);
                                                     DescriptionText = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, DescriptionS)) ? JSONHelper.GetFieldValueAsString(dataRoot, DescriptionS) : JSONHelper.GetFieldValueAsString(dEmp, DescriptionS);
-                                                    Custom1Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom1S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dEmp, Custom1L);
-                                                    Custom2Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom2S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dEmp, Custom1L);
-                                                    Custom3Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom3S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dEmp, Custom1L);
-                                                    Custom4Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom4S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dEmp, Custom1L);
-                                                    Custom5Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom5S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dEmp, Custom1L);
-                                                    Custom6Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom6S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1L) : JSONHelper.GetFieldValueAsString(dEmp, Custom1L);
+                                                    Custom1Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom1S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom1S) : JSONHelper.GetFieldValueAsString(dEmp, Custom1S);
+                                                    Custom2Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom2S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom2S) : JSONHelper.GetFieldValueAsString(dEmp, Custom2S);
+                                                    Custom3Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom3S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom3S) : JSONHelper.GetFieldValueAsString(dEmp, Custom3S);
+                                                    Custom4Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom4S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom4S) : JSONHelper.GetFieldValueAsString(dEmp, Custom4S);
+                                                    Custom5Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom5S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom5S) : JSONHelper.GetFieldValueAsString(dEmp, Custom5S);
+                                                    Custom6Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom6S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom6S) : JSONHelper.GetFieldValueAsString(dEmp, Custom6S);
                                                     OrganizationList.Append(Environment.NewLine + "new primitives.orgdiagram.ItemConfig({");
                                                     // Staff boxes all hang under styleDD, the head box's
                                                     // ID or 0 for the root. Each takes the next LastID,
@@ -913,11 +915,9 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                                                     if (Download)
                                                     {
-                                                        // In download mode a staff photo is looked up
-                                                        // whenever the title is neither empty nor "Vacant".
-                                                        // In link mode the check uses EmployeeID, which was
-                                                        // last set while building the head box.
-                                                        if (title != "" && title != "Vacant")
+                                                        // A staff photo is looked up when the row has its own
+                                                        // holder.
+                                                        if (JSONHelper.GetFieldValueAsString(dEmp, "EmployeeID") != "")
                                                         {
                                                             List<WhereClause> wEmp = new List<WhereClause>();
                                                             string _img_base64 = "";
@@ -929,7 +929,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                             wEmp.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanAndEqual, TargetValue = EndDate });
                                                             var tempImg = db.GetData("PHRPA0001", wEmp).FirstOrDefault();
                                                             string picturename = "nophoto.gif";
-                                                            if (tempImg["Picture"].ToString() != "") { picturename = tempImg["Picture"].ToString(); }
+                                                            if (tempImg != null && tempImg["Picture"].ToString() != "") { picturename = tempImg["Picture"].ToString(); }
 
                                                             wEmp.Clear();
                                                             wEmp.Add(new WhereClause() { FieldName = "FileName", Operator = WhereClauseOperator.Equal, TargetValue = picturename });
@@ -1000,14 +1000,14 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     }
                                                     else
                                                     {
-                                                        if (EmployeeID != "" && title != "Vacant")
+                                                        if (JSONHelper.GetFieldValueAsString(dEmp, "EmployeeID") != "")
                                                         {
                                                             List<WhereClause> wEmp = new List<WhereClause>();
                                                             wEmp.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = JSONHelper.GetFieldValueAsString(dEmp, "EmployeeID") });
                                                             wEmp.Add(new WhereClause() { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanAndEqual, TargetValue = StartDate });
                                                             wEmp.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanAndEqual, TargetValue = EndDate });
                                                             var tempImg = db.GetData("PHRPA0001", wEmp).FirstOrDefault();
-                                                            if (tempImg["Picture"].ToString() != "")
+                                                            if (tempImg != null && tempImg["Picture"].ToString() != "")
                                                             {
                                                                 OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", "/Devt/GetFileData?FileName=" + Uri.EscapeDataString(tempImg["Picture"].ToString()) + "&download=false"));
                                                             }
@@ -1057,7 +1057,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                             }
                                                             AnnotationsList.Append(Environment.NewLine + " new primitives.orgdiagram.ConnectorAnnotationConfig({");
                                                             AnnotationsList.Append(Environment.NewLine + " annotationType: primitives.common.AnnotationType.Connector,");
-                                                            AnnotationsList.Append(Environment.NewLine + "fromItem:" + parent + " ,");
+                                                            AnnotationsList.Append(Environment.NewLine + "fromItem:" + dtempList.ID + " ,");
                                                             AnnotationsList.Append(Environment.NewLine + "toItem: " + parentreportline + ",");
                                                             AnnotationsList.Append(Environment.NewLine + "labelSize: { width: 80, height: 30 },");
                                                             AnnotationsList.Append(Environment.NewLine + "connectorShapeType: primitives.common.ConnectorShapeType.OneWay,");
@@ -1084,7 +1084,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                             }
                                                             AnnotationsList.Append(Environment.NewLine + " new primitives.orgdiagram.ConnectorAnnotationConfig({");
                                                             AnnotationsList.Append(Environment.NewLine + " annotationType: primitives.common.AnnotationType.Connector,");
-                                                            AnnotationsList.Append(Environment.NewLine + "fromItem:" + parent + " ,");
+                                                            AnnotationsList.Append(Environment.NewLine + "fromItem:" + dtempList.ID + " ,");
                                                             AnnotationsList.Append(Environment.NewLine + "toItem: " + parentreportline + ",");
                                                             AnnotationsList.Append(Environment.NewLine + "labelSize: { width: 80, height: 30 },");
                                                             AnnotationsList.Append(Environment.NewLine + "connectorShapeType: primitives.common.ConnectorShapeType.OneWay,");
@@ -1111,7 +1111,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                             }
                                                             AnnotationsList.Append(Environment.NewLine + " new primitives.orgdiagram.ConnectorAnnotationConfig({");
                                                             AnnotationsList.Append(Environment.NewLine + " annotationType: primitives.common.AnnotationType.Connector,");
-                                                            AnnotationsList.Append(Environment.NewLine + "fromItem:" + parent + " ,");
+                                                            AnnotationsList.Append(Environment.NewLine + "fromItem:" + dtempList.ID + " ,");
                                                             AnnotationsList.Append(Environment.NewLine + "toItem: " + parentreportline + ",");
                                                             AnnotationsList.Append(Environment.NewLine + "labelSize: { width: 80, height: 30 },");
                                                             AnnotationsList.Append(Environment.NewLine + "connectorShapeType: primitives.common.ConnectorShapeType.OneWay,");
@@ -1132,9 +1132,8 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                                 }
 
-                                // Annotations is set from this call's own connector list. Whatever
-                                // a nested call stored in it beforehand is replaced.
-                                Annotations = AnnotationsList.ToString();
+                                // This call's connectors are added to those nested calls stored.
+                                Annotations += AnnotationsList.ToString();
                                 // The order is this unit's items first, then every unit pulled in
                                 // through reporting lines, in the order they were expanded.
                                 Root = OrganizationList.ToString() + tempRoot;

@@ -31,6 +31,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             StringBuilder linkTemp = new StringBuilder();
             StringBuilder stringBuilder = new StringBuilder();
             IQueryString queryString = QueryFactory.Get();
+            DbParameter[] sqlParameters = null;
             string organiationLevelQuery = string.Empty;
             string temp = string.Empty;
             string RootData = string.Empty;
@@ -140,10 +141,10 @@ namespace SoldeVex.PriveBex.Business.ORM
             // as they are.
             try
             {
-                organiationLevelQuery = queryString.QueryGetUnitChild(ObjectID, StartDate, EndDate);
+                organiationLevelQuery = queryString.QueryGetUnitChild(ObjectID, StartDate, EndDate, ref sqlParameters);
                 // The error text comes back through temp. Only an empty temp together with a
                 // non-null DataSet counts as success.
-                DataSet ds = this.db.GetDataSetByQuery(false, organiationLevelQuery, ref temp);
+                DataSet ds = this.db.GetDataSetByQuery(false, organiationLevelQuery, ref temp, sqlParameters);
 
                 if (string.IsNullOrEmpty(temp) && ds != null)
                 {
@@ -155,18 +156,17 @@ namespace SoldeVex.PriveBex.Business.ORM
                             // Matches the unit's OrganizationLevel against the LevelColor entries.
                             // An entry whose OrganizationLevel is not a string compares as null.
                             Dictionary<string, object> dictionary = ParallelEnumerable.AsParallel(LevelColor).Where(x => x["OrganizationLevel"] as string == JSONHelper.GetFieldValueAsString(item, "OrganizationLevel")).Select(x => x).FirstOrDefault();
-                            // colors is not reset per unit. A unit whose level has no entry keeps
-                            // the colour of the previous unit in this loop, or "black" for the
-                            // first one.
+                            // A unit whose level has no entry is drawn in "black".
+                            colors = "black";
                             if (dictionary != null)
                             {
                                 colors = dictionary["Color"].ToString();
                             }
-                            organiationLevelQuery = queryString.QueryGetPositionInUnit(JSONHelper.GetFieldValueAsString(item, "ObjectID"), StartDate, EndDate);
+                            organiationLevelQuery = queryString.QueryGetPositionInUnit(JSONHelper.GetFieldValueAsString(item, "ObjectID"), StartDate, EndDate, ref sqlParameters);
                             // temp is cleared first so an error from an earlier query does not
                             // make this one look failed.
                             temp = string.Empty;
-                            DataSet ds_ = this.db.GetDataSetByQuery(false, organiationLevelQuery, ref temp);
+                            DataSet ds_ = this.db.GetDataSetByQuery(false, organiationLevelQuery, ref temp, sqlParameters);
 
                             if (string.IsNullOrEmpty(temp) && ds_ != null)
                             {
@@ -177,6 +177,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                                 if (firstPosition != null)
                                 {
+                                    employeeID = "";
                                     if (!string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(firstPosition, "EmployeeID")))
                                     {
                                         // An occupied head position is titled "EmployeeID -
@@ -258,7 +259,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     TargetValue = employeeDataResult["EmployeeID"].ToString()
                                                 });
                                                 Dictionary<string, object> concurrentPosition = Enumerable.FirstOrDefault(db.GetData("PHRPA0002", whereClauses));
-                                                if (Enumerable.Count(concurrentPosition) > 0)
+                                                if (concurrentPosition != null && Enumerable.Count(concurrentPosition) > 0)
                                                 {
                                                     whereClauses.Clear();
                                                     whereClauses.Add(new WhereClause
@@ -280,7 +281,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                         TargetValue = employeeDataResult["EmployeeID"].ToString()
                                                     });
                                                     Dictionary<string, object> dataConkurenEmployee = Enumerable.FirstOrDefault(db.GetData("PHRPA0001", whereClauses));
-                                                    if (Enumerable.Count(dataConkurenEmployee) > 0)
+                                                    if (dataConkurenEmployee != null && Enumerable.Count(dataConkurenEmployee) > 0)
                                                     {
                                                         // A holder found this way is marked with a leading
                                                         // "* " and "ID-Name" without spaces, which tells it
@@ -376,7 +377,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             // An employee without a Picture value gets the
                                             // "nophoto.gif" catalog entry.
                                             string fileNameD = "nophoto.gif";
-                                            if (pictData["Picture"].ToString() != "")
+                                            if (pictData != null && pictData["Picture"].ToString() != "")
                                                 fileNameD = pictData["Picture"].ToString();
 
                                             whereClauses.Clear();
@@ -448,7 +449,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 ImageConverter converter = new ImageConverter();
                                                 byte[] noLogo = (byte[])converter.ConvertTo(bmp1, typeof(byte[]));
                                                 pictId = Convert.ToBase64String(noLogo);
-                                                base64String = Convert.ToBase64String((byte[])des["FileData"]);
+                                                base64String = pictId;
                                                 string confirmT = $"data:image/png;base64,{base64String}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
                                                     , confirmT + "&download=false"));
@@ -482,7 +483,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 TargetValue = EndDate
                                             });
                                             Dictionary<string, object> pictData = Enumerable.FirstOrDefault(db.GetData("PHRPA0001", whereClauses));
-                                            if (pictData["Picture"].ToString() != "")
+                                            if (pictData != null && pictData["Picture"].ToString() != "")
                                             {
                                                 // EscapeDataString keeps the file name a single
                                                 // query value. For example, "a b&c.jpg" becomes
@@ -607,7 +608,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             });
                                             Dictionary<string, object> pictData = Enumerable.FirstOrDefault(db.GetData("PHRPA0001", whereClauses));
                                             string fileNameD = "nophoto.gif";
-                                            if (pictData["Picture"].ToString() != "")
+                                            if (pictData != null && pictData["Picture"].ToString() != "")
                                                 fileNameD = pictData["Picture"].ToString();
 
                                             whereClauses.Clear();
@@ -704,7 +705,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 TargetValue = EndDate
                                             });
                                             Dictionary<string, object> pictData = Enumerable.FirstOrDefault(db.GetData("PHRPA0001", whereClauses));
-                                            if (pictData["Picture"].ToString() != "")
+                                            if (pictData != null && pictData["Picture"].ToString() != "")
                                             {
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine
                                                     + "image:\"{0}\",", "/Devt/GetFileData?FileName=" + Uri.EscapeDataString(pictData["Picture"].ToString()) + "&download=false"));
@@ -785,10 +786,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             temp_looping++;
                                             GetRoot(StartDate, EndDate, AdditionalSupervisor1, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                             parent_linkFrom = LastID;
-                                            // Text built by GetRoot for the supervisor is gathered
-                                            // in RootData and returned to the caller through Root
-                                            // after the recursion.
-                                            RootData += Root;
+                                            // The boxes GetRoot built for the supervisor are
+                                            // written with this unit's items.
+                                            stringBuilder.Append(Root);
                                         }
 
                                         // A one-way connector goes from the node in hand
@@ -835,7 +835,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             temp_looping++;
                                             GetRoot(StartDate, EndDate, AdditionalSupervisor2, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                             parent_linkFrom = LastID;
-                                            RootData += Root;
+                                            stringBuilder.Append(Root);
                                         }
 
                                         linkTemp.Append(Environment.NewLine
@@ -876,7 +876,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             temp_looping++;
                                             GetRoot(StartDate, EndDate, AdditionalSupervisor3, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                             parent_linkFrom = LastID;
-                                            RootData += Root;
+                                            stringBuilder.Append(Root);
                                         }
 
                                         linkTemp.Append(Environment.NewLine
@@ -911,9 +911,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                             if (WithStaff)
                             {
                                 DataRow[] remainingPosition = ds_.Tables[0].Select("PositionHead = '0'");
-                                // Captured before the loop so that every staff node keeps the same
-                                // parent while LastID moves on.
-                                int temp2 = LastID;
+                                // Every staff node hangs under the unit's node.
+                                int temp2 = parent_linkTo;
                                 if (remainingPosition != null)
                                 {
                                     foreach (DataRow item1 in remainingPosition)
@@ -925,6 +924,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         // Staff titles follow the same rules as the head node: "ID
                                         // - Name", "Vacant", or "* ID-Name" for a holder found
                                         // through the assignment records.
+                                        employeeID = "";
                                         if (!string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, "EmployeeID")))
                                         {
                                             titleParam = JSONHelper.GetFieldValueAsString(item1, "EmployeeID") + " - " + JSONHelper.GetFieldValueAsString(item1, "FullName");
@@ -994,7 +994,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                         TargetValue = employeeDataResult["EmployeeID"].ToString()
                                                     });
                                                     Dictionary<string, object> concurrentPosition = Enumerable.FirstOrDefault(db.GetData("PHRPA0002", whereClauses));
-                                                    if (Enumerable.Count(concurrentPosition) > 0)
+                                                    if (concurrentPosition != null && Enumerable.Count(concurrentPosition) > 0)
                                                     {
                                                         whereClauses.Clear();
                                                         whereClauses.Add(new WhereClause
@@ -1016,7 +1016,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                             TargetValue = employeeDataResult["EmployeeID"].ToString()
                                                         });
                                                         Dictionary<string, object> dataConkurenEmployee = Enumerable.FirstOrDefault(db.GetData("PHRPA0001", whereClauses));
-                                                        if (Enumerable.Count(dataConkurenEmployee) > 0)
+                                                        if (dataConkurenEmployee != null && Enumerable.Count(dataConkurenEmployee) > 0)
                                                         {
                                                             titleParam = "* " + employeeDataResult["EmployeeID"].ToString() + "-" + dataConkurenEmployee["FullName"].ToString();
                                                             employeeID = employeeDataResult["EmployeeID"].ToString();
@@ -1043,14 +1043,14 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                                         // Title and description are read from the staff row and
                                         // fall back to the unit row when empty.
-                                        string TitlePosition1Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, TitlePosition1Param)) ? JSONHelper.GetFieldValueAsString(item, TitlePosition1Param) : JSONHelper.GetFieldValueAsString(item1, TitlePosition1Param);
-                                        string DescriptionPosition1Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, DescriptionPosition1Param)) ? JSONHelper.GetFieldValueAsString(item, DescriptionPosition1Param) : JSONHelper.GetFieldValueAsString(item1, DescriptionPosition1Param);
-                                        string CustomPosition1Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition2Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition2Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition1Param);
-                                        string CustomPosition2Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition4Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition4Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition3Param);
-                                        string CustomPosition3Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition6Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition6Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition5Param);
-                                        string CustomPosition4Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition8Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition8Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition7Param);
-                                        string CustomPosition5Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition10Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition10Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition9Param);
-                                        string CustomPosition6Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition12Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition12Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition11Param);
+                                        string TitlePosition1Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, TitlePosition2Param)) ? JSONHelper.GetFieldValueAsString(item, TitlePosition2Param) : JSONHelper.GetFieldValueAsString(item1, TitlePosition2Param);
+                                        string DescriptionPosition1Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, DescriptionPosition2Param)) ? JSONHelper.GetFieldValueAsString(item, DescriptionPosition2Param) : JSONHelper.GetFieldValueAsString(item1, DescriptionPosition2Param);
+                                        string CustomPosition1Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition2Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition2Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition2Param);
+                                        string CustomPosition2Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition4Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition4Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition4Param);
+                                        string CustomPosition3Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition6Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition6Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition6Param);
+                                        string CustomPosition4Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition8Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition8Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition8Param);
+                                        string CustomPosition5Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition10Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition10Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition10Param);
+                                        string CustomPosition6Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(item1, CustomPosition12Param)) ? JSONHelper.GetFieldValueAsString(item, CustomPosition12Param) : JSONHelper.GetFieldValueAsString(item1, CustomPosition12Param);
 
 
                                         // Photo handling is the same as for the head node. Staff
@@ -1083,7 +1083,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 });
                                                 Dictionary<string, object> pictData = Enumerable.FirstOrDefault(db.GetData("PHRPA0001", whereClauses));
                                                 string fileNameD = "nophoto.gif";
-                                                if (pictData["Picture"].ToString() != "")
+                                                if (pictData != null && pictData["Picture"].ToString() != "")
                                                     fileNameD = pictData["Picture"].ToString();
 
                                                 whereClauses.Clear();
@@ -1180,7 +1180,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     TargetValue = EndDate
                                                 });
                                                 Dictionary<string, object> pictData = Enumerable.FirstOrDefault(db.GetData("PHRPA0001", whereClauses));
-                                                if (pictData["Picture"].ToString() != "")
+                                                if (pictData != null && pictData["Picture"].ToString() != "")
                                                 {
                                                     stringBuilder.Append(string.Format("" + Environment.NewLine
                                                         + "image:\"{0}\",", "/Devt/GetFileData?FileName=" + Uri.EscapeDataString(pictData["Picture"].ToString()) + "&download=false"));
@@ -1195,28 +1195,28 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         }
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                             + "title:\"{0}\","
-                                            , EncodeChartText(TitlePosition1Param == "Employee" ? titleParam : (string.IsNullOrEmpty(TitlePosition1Param1) ? "" : TitlePosition1Param1))));
+                                            , EncodeChartText(TitlePosition2Param == "Employee" ? titleParam : (string.IsNullOrEmpty(TitlePosition1Param1) ? "" : TitlePosition1Param1))));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                            + "description:\"{0}\","
-                                           , EncodeChartText(DescriptionPosition1Param == "Employee" ? titleParam : (string.IsNullOrEmpty(DescriptionPosition1Param1) ? "" : DescriptionPosition1Param1))));
+                                           , EncodeChartText(DescriptionPosition2Param == "Employee" ? titleParam : (string.IsNullOrEmpty(DescriptionPosition1Param1) ? "" : DescriptionPosition1Param1))));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                            + "Custom1:\"{0}\","
-                                           , EncodeChartText(CustomPosition1Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition1Param1) ? "" : CustomPosition1Param1))));
+                                           , EncodeChartText(CustomPosition2Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition1Param1) ? "" : CustomPosition1Param1))));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                            + "Custom2:\"{0}\","
-                                           , EncodeChartText(CustomPosition3Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition2Param1) ? "" : CustomPosition2Param1))));
+                                           , EncodeChartText(CustomPosition4Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition2Param1) ? "" : CustomPosition2Param1))));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                            + "Custom3:\"{0}\","
-                                           , EncodeChartText(CustomPosition5Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition3Param1) ? "" : CustomPosition3Param1))));
+                                           , EncodeChartText(CustomPosition6Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition3Param1) ? "" : CustomPosition3Param1))));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                            + "Custom4:\"{0}\","
-                                           , EncodeChartText(CustomPosition7Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition4Param1) ? "" : CustomPosition4Param1))));
+                                           , EncodeChartText(CustomPosition8Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition4Param1) ? "" : CustomPosition4Param1))));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                            + "Custom5:\"{0}\","
-                                           , EncodeChartText(CustomPosition9Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition5Param1) ? "" : CustomPosition5Param1))));
+                                           , EncodeChartText(CustomPosition10Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition5Param1) ? "" : CustomPosition5Param1))));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                            + "Custom6:\"{0}\","
-                                           , EncodeChartText(CustomPosition11Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition6Param1) ? "" : CustomPosition6Param1))));
+                                           , EncodeChartText(CustomPosition12Param == "Employee" ? titleParam : (string.IsNullOrEmpty(CustomPosition6Param1) ? "" : CustomPosition6Param1))));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                              + "{0}"
                                              , "}),"));
@@ -1246,7 +1246,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     temp_looping++;
                                                     GetRoot(StartDate, EndDate, AdditionalSupervisor1, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                                     parent_linkFrom = LastID;
-                                                    RootData += Root;
+                                                    stringBuilder.Append(Root);
                                                 }
 
                                                 linkTemp.Append(Environment.NewLine
@@ -1285,7 +1285,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     temp_looping++;
                                                     GetRoot(StartDate, EndDate, AdditionalSupervisor2, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                                     parent_linkFrom = LastID;
-                                                    RootData += Root;
+                                                    stringBuilder.Append(Root);
                                                 }
 
                                                 linkTemp.Append(Environment.NewLine
@@ -1325,7 +1325,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     temp_looping++;
                                                     GetRoot(StartDate, EndDate, AdditionalSupervisor3, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                                     parent_linkFrom = LastID;
-                                                    RootData += Root;
+                                                    stringBuilder.Append(Root);
                                                 }
 
                                                 linkTemp.Append(Environment.NewLine
@@ -1410,9 +1410,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                     {
                         string gg = splittedData[k];
                         // Removes the leading comma that every piece after the first carries from
-                        // the previous item's "}),". This only matches when Environment.NewLine is
-                        // "\r\n".
-                        gg = gg.Replace("," + "\r\n" + "new", "\r\nnew");
+                        // the previous item's "}),".
+                        gg = gg.Replace("," + Environment.NewLine + "new", Environment.NewLine + "new");
                         // childTemp outlives this call, so an item whose text is identical to one
                         // already written is not written again.
                         var whes = childTemp.Where(x => x == gg);
@@ -1434,7 +1433,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     // empty.
                                     if (gg != "")
                                     {
-                                        gg = gg.Replace("\r\nnew", "\r\nnew");
+                                        gg = gg.Replace(Environment.NewLine + "new", Environment.NewLine + "new");
                                         sw.WriteLine(gg);
                                         sw.Close();
                                     }
@@ -1446,7 +1445,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 // Puts back the ')' removed by the split together with a comma
                                 // between items. The last item in the file never gets its closing
                                 // ')', so whatever reads the file has to supply it.
-                                gg = gg.Replace("\r\nnew", "), \r\nnew");
+                                gg = gg.Replace(Environment.NewLine + "new", "), " + Environment.NewLine + "new");
                                 sw.WriteLine(gg);
                                 sw.Close();
                             }

@@ -63,6 +63,8 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
             string otherData1 = folder + "root" + ss + ".js";
 
+            // Items already written are remembered per chart.
+            childTemp.Clear();
             try
             {
                 List<WhereClause> wheres = new List<WhereClause>();
@@ -217,7 +219,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 string allContractingText4 = File.ReadAllText(folder + "root" + ss + ".js", System.Text.Encoding.UTF8);
                 // This turns a line break followed by a quote and comma into ")\","; it acts on
                 // the whole file text, both items and annotations.
-                string allContractingText5 = allContractingText4.Replace("\r\n\",", ")\",");
+                string allContractingText5 = allContractingText4.Replace(Environment.NewLine + "\",", ")\",");
 
                 using (StreamWriter sw = File.CreateText(otherData1))
                 {

@@ -294,9 +294,9 @@ namespace SoldeVex.PriveBex.Data.Access
 	/// </summary>
 	public interface IQueryString
 	{
-		string QueryRootDescripton(string objectID, string startDate, string endDate);
-		string QueryGetPositionInUnit(string objectID, string startDate, string endDate);
-		string QueryGetUnitChild(string objectID, string startDate, string endDate);
+		string QueryRootDescripton(string objectID, string startDate, string endDate, ref DbParameter[] parameters);
+		string QueryGetPositionInUnit(string objectID, string startDate, string endDate, ref DbParameter[] parameters);
+		string QueryGetUnitChild(string objectID, string startDate, string endDate, ref DbParameter[] parameters);
 		string QuerySelectDataExportORMMasterData(string tableName, string periodSt, string periodEnd, string objStart, string objEnd, string createBy, string createSt, string createEnd, string changeBy, string changeSt, string changeEnd, string filter, ref DbParameter[] parameters);
 	}
 
@@ -310,9 +310,56 @@ namespace SoldeVex.PriveBex.Data.Access
 
 	public class QueryString : IQueryString
 	{
-		public string QueryRootDescripton(string objectID, string startDate, string endDate) { throw new NotImplementedException(); }
-		public string QueryGetPositionInUnit(string objectID, string startDate, string endDate) { throw new NotImplementedException(); }
-		public string QueryGetUnitChild(string objectID, string startDate, string endDate) { throw new NotImplementedException(); }
+		// The chart queries read every record as valid on the chart's start date (@p1).
+		private const string ValidOn = " AND {0}.StartDate <= @p1 AND {0}.EndDate >= @p1";
+
+		/// <summary>A unit's details with the columns a chart template can name.</summary>
+		private static readonly string UnitColumns = "o.ObjectID, o.ObjectDescription, o.Abbreviation, u.OrganizationLevel, u.CostCenter, u.City";
+		private static readonly string Units = " FROM PHROM0001 o LEFT JOIN PHROM0004 u ON u.ObjectID = o.ObjectID" + string.Format(ValidOn, "u");
+
+		/// <summary>The holder (EmployeeID, FullName) of each position, by PositionID.</summary>
+		private static readonly string Holders = "(SELECT e.ObjectID AS PositionID, a.EmployeeID, a.FullName FROM PHROM0002 e"
+			+ " JOIN PHRPA0001 a ON a.EmployeeID = e.RelationshipObject" + string.Format(ValidOn, "a")
+			+ " WHERE e.ObjectClass = 'P' AND e.RelationshipClass = 'E' AND e.RelationshipDirectory = 'A'" + string.Format(ValidOn, "e") + ")";
+
+		/// <summary>The positions below a unit (@p0): PositionHead '1' or '0', the holder, Parent, the supervisors.</summary>
+		private static readonly string Positions = "SELECT p.ObjectID, p.ObjectDescription, p.Abbreviation,"
+			+ " CASE WHEN p.PositionHead = '1' THEN '1' ELSE '0' END AS PositionHead, p.ObjectID AS Position, r.ObjectID AS Parent,"
+			+ " d.CostCenter, d.Job, d.WorkLocation, d.AdditionalSupervisor1, d.AdditionalSupervisor2, d.AdditionalSupervisor3,"
+			+ " COALESCE(h.EmployeeID, '') AS EmployeeID, COALESCE(h.FullName, '') AS FullName"
+			+ " FROM PHROM0002 r JOIN PHROM0001 p ON p.ObjectID = r.RelationshipObject AND p.ObjectClass = 'P'" + string.Format(ValidOn, "p")
+			+ " LEFT JOIN PHROM0006 d ON d.ObjectID = p.ObjectID" + string.Format(ValidOn, "d")
+			+ " LEFT JOIN " + Holders + " h ON h.PositionID = p.ObjectID"
+			+ " WHERE r.ObjectID = @p0 AND r.ObjectClass = 'O' AND r.RelationshipClass = 'P' AND r.RelationshipDirectory = 'A'" + string.Format(ValidOn, "r");
+
+		/// <summary>The unit and the holder of its head position.</summary>
+		public string QueryRootDescripton(string objectID, string startDate, string endDate, ref DbParameter[] parameters)
+		{
+			parameters = ChartParameters(objectID, startDate);
+			return "SELECT " + UnitColumns + ", COALESCE(h.EmployeeID, '') AS EmployeeID, COALESCE(h.FullName, '') AS FullName" + Units
+				+ " LEFT JOIN (SELECT EmployeeID, FullName FROM (" + Positions + ") pos WHERE PositionHead = '1' AND EmployeeID <> '') h ON 1 = 1"
+				+ " WHERE o.ObjectID = @p0 AND o.ObjectClass = 'O'" + string.Format(ValidOn, "o");
+		}
+
+		public string QueryGetPositionInUnit(string objectID, string startDate, string endDate, ref DbParameter[] parameters)
+		{
+			parameters = ChartParameters(objectID, startDate);
+			return Positions;
+		}
+
+		/// <summary>The units directly below a unit.</summary>
+		public string QueryGetUnitChild(string objectID, string startDate, string endDate, ref DbParameter[] parameters)
+		{
+			parameters = ChartParameters(objectID, startDate);
+			return "SELECT " + UnitColumns + Units + " JOIN PHROM0002 r ON r.RelationshipObject = o.ObjectID AND r.ObjectID = @p0 AND r.ObjectClass = 'O'"
+				+ " AND r.RelationshipClass = 'O' AND r.RelationshipDirectory = 'A'" + string.Format(ValidOn, "r")
+				+ " WHERE o.ObjectClass = 'O'" + string.Format(ValidOn, "o");
+		}
+
+		private static DbParameter[] ChartParameters(string objectID, string startDate)
+		{
+			return new[] { new DbParameter { Name = "@p0", Value = objectID }, new DbParameter { Name = "@p1", Value = startDate } };
+		}
 
 		/// <summary>
 		/// The rows of a table (one the database has) valid in the period, in the ObjectID range, created
@@ -322,6 +369,7 @@ namespace SoldeVex.PriveBex.Data.Access
 		public string QuerySelectDataExportORMMasterData(string tableName, string periodSt, string periodEnd, string objStart, string objEnd, string createBy, string createSt, string createEnd, string changeBy, string changeSt, string changeEnd, string filter, ref DbParameter[] parameters)
 		{
 			string error;
+			parameters = new DbParameter[0];
 			IDatabase db = DatabaseFactory.Create();
 			DbParameter[] nameParameter = { new DbParameter { Name = "@p0", Value = tableName } };
 			Dictionary<string, object> table = db.GetDataDictionaryByQuery("SELECT TABLE_NAME FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_NAME = @p0", out error, nameParameter).FirstOrDefault();
