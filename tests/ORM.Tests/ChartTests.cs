@@ -17,7 +17,6 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 	/// </summary>
 	public class ChartTests : TestDb
 	{
-		private const string Day = "20240615";
 		private static OrganizationChart Chart { get { return OrganizationChart.Instance; } }
 
 		public ChartTests()

@@ -12,8 +12,6 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 	/// <summary>Position details (PHROM0006) of the organization of TreeTests; the user may change positions below O1 only.</summary>
 	public class ExcelTests : TestDb
 	{
-		private static ORM Orm { get { return ORM.Instance; } }
-
 		public ExcelTests()
 		{
 			TreeTests.SeedOrganization();

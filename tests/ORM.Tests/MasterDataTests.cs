@@ -7,9 +7,6 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 {
 	public class MasterDataTests : TestDb
 	{
-		private const string Day = "20240615";
-		private static ORM Orm { get { return ORM.Instance; } }
-
 		[Fact]
 		public void ParametersAndCataloguesAreReadByTheirKeys()
 		{

@@ -6,9 +6,6 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 	/// <summary>The organization of TreeTests, with a held position P4 in sub-unit O2 and two draft vacancies in O1.</summary>
 	public class MppTests : TestDb
 	{
-		private const string Day = "20240615";
-		private static ORM Orm { get { return ORM.Instance; } }
-
 		public MppTests()
 		{
 			TreeTests.SeedOrganization();

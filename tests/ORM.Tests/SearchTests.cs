@@ -7,9 +7,6 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 	/// <summary>Authorisation, search and the delete and tree validations on the organization of TreeTests.</summary>
 	public class SearchTests : TestDb
 	{
-		private const string Day = "20240615";
-		private static ORM Orm { get { return ORM.Instance; } }
-
 		public SearchTests()
 		{
 			TreeTests.SeedOrganization();

@@ -16,6 +16,8 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 	{
 		public const string DbFile = "orm-test.db";
 		public const string Token = "tok-1";
+		/// <summary>The key date the tests read on.</summary>
+		protected const string Day = "20240615";
 		private static bool created;
 
 		protected TestDb()
@@ -32,7 +34,7 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 				Run("DELETE FROM " + table);
 		}
 
-		protected static string Today { get { return DateTime.Today.ToString("yyyyMMdd"); } }
+		protected static ORM Orm { get { return ORM.Instance; } }
 
 		/// <summary>Inserts one row; the anonymous object's properties are the columns.</summary>
 		protected static void Insert(string table, object row)

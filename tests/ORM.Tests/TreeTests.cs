@@ -6,9 +6,6 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 	/// <summary>Unit O1 with head position P1 (held by E1), position P2 (vacant) and sub-unit O2.</summary>
 	public class TreeTests : TestDb
 	{
-		private const string Day = "20240615";
-		private static ORM Orm { get { return ORM.Instance; } }
-
 		public TreeTests()
 		{
 			SeedOrganization();
