@@ -306,7 +306,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             if (authlistORM.Count() > 0)
             { 
                 whData.Add(new WhereClause() { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanOrEqualsTo, TargetValue = StartDate });
-                whData.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.LessThanOrEqualsTo, TargetValue = EndDate });
+                whData.Add(new WhereClause() { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanOrEqual, TargetValue = EndDate });
                 if (ObjectID != "")
                 {
                     whData.Add(new WhereClause() { FieldName = "ObjectID", Operator = WhereClauseOperator.StartsWith, TargetValue = ObjectID });

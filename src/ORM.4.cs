@@ -49,8 +49,8 @@ namespace SoldeVex.PriveBex.Business.ORM
 
             List<WhereClause> clauses = new List<WhereClause>();
 
-            clauses.Add(new WhereClause { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanOrEqual, TargetValue = StartDate });
-            clauses.Add(new WhereClause { FieldName = "EndDate", Operator = WhereClauseOperator.LessThanOrEqual, TargetValue = EndDate});
+            clauses.Add(new WhereClause { FieldName = "StartDate", Operator = WhereClauseOperator.LessThanOrEqual, TargetValue = EndDate });
+            clauses.Add(new WhereClause { FieldName = "EndDate", Operator = WhereClauseOperator.GreaterThanOrEqual, TargetValue = StartDate});
 
             clauses.Add(new WhereClause { FieldName = "ObjectID", Operator = WhereClauseOperator.Equal, TargetValue = CekData["ObjectID"].ToString() });
             clauses.Add(new WhereClause { FieldName = "ObjectClass", Operator = WhereClauseOperator.Equal, TargetValue = CekData["ObjectClass"].ToString()});
@@ -114,9 +114,9 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
             else
             {
-                // No relationship row means the top of the chain was reached, so the check fails
-                // and Stop ends any enclosing walk.
-                AuthResult = false;
+                // No relationship row means the top of the chain was reached: the check holds only
+                // when the object itself is assigned, and Stop ends any enclosing walk.
+                AuthResult = dataAuth.Any(da => CekData["ObjectID"].ToString() == da["ObjectID"].ToString());
                 Stop = true;
             }
 

@@ -319,10 +319,9 @@ namespace SoldeVex.PriveBex.Business.ORM
 
             }
 
-            // Only nodes linked to their parent with direction "A" are kept, sorted by ObjectId.
-            // Roots added directly have an empty RelDirToParent, so they never survive this
-            // filter.
-            result = result.Where(x=>x.RelDirToParent == "A").OrderBy(x=>x.ObjectId).ToList();
+            // With an object, only nodes linked to their parent with direction "A" are kept;
+            // without one, the roots are kept. Either way sorted by ObjectId.
+            result = result.Where(x=>x.RelDirToParent == "A" || string.IsNullOrEmpty(@object)).OrderBy(x=>x.ObjectId).ToList();
             return result;
         }
         /// <summary>

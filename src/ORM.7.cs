@@ -66,6 +66,9 @@ namespace SoldeVex.PriveBex.Business.ORM
 
             if (qryraw.Count() > 0)
             {
+                foreach (var rows in qryraw)
+                {
+                isSibling = "1";
                 if(RelationObjectClass == "E")
                 {
                     conds.Clear();
@@ -73,7 +76,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                     var moveType = db.GetData("PCMEPGENPARAM", conds).FirstOrDefault();
                     string terminate = moveType["Value1"].ToString();
                     conds.Clear();
-                    var rows = qryraw.Where(x => string.IsNullOrEmpty(ObjectID) || x["ObjectID"].ToString() == ObjectID).FirstOrDefault();
                     object e_id = rows["RelationshipObject"];
 
                     conds.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = e_id });
@@ -112,8 +114,6 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                 if (isSibling == "1")
                 {
-                    foreach (var rows in qryraw)
-                    {
                         OrmRelationship tmp = new OrmRelationship();
                         tmp.StartDate = rows["StartDate"].ToString();
                         tmp.EndDate = rows["EndDate"].ToString();
@@ -131,7 +131,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         tmp.ChangeDate = rows["ChangeDate"].ToString();
 
                         relationship.Add(tmp);
-                    }
+                }
                 }
                
 

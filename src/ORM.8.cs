@@ -92,8 +92,6 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                         if (data.ObjectType == "O")
                         {
-                            // ParObjectId is always "" for a root node at this point, so the cost
-                            // centre lookup is keyed on an empty parent id.
                             data.CostCenter = GetCostCenter(data.ObjectId, "O", StartDate);
 
                         }
@@ -141,10 +139,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                 {
                 }
             }
-            // Root nodes have RelDirToParent "", so this filter drops every root added in the
-            // no-object branch and keeps only children reached through direction "A". Whatever
-            // order was set above is replaced by ObjectId order.
-            result = result.Where(x => x.RelDirToParent == "A").OrderBy(x => x.ObjectId).ToList();
+            // With an object, only children reached through direction "A" are kept; without one,
+            // the roots. Whatever order was set above is replaced by ObjectId order.
+            result = result.Where(x => x.RelDirToParent == "A" || string.IsNullOrEmpty(@object)).OrderBy(x => x.ObjectId).ToList();
             return result;
         }
         public List<OrmObject> GetRootObjectOMByPeriod(string @object, string @class, string StartDate, string EndDate, RelStructurePath first_rel_structure_path)
@@ -303,6 +300,9 @@ namespace SoldeVex.PriveBex.Business.ORM
 
             if (OrmRelationshipDict.Count() > 0)
             {
+                foreach (var _dict in OrmRelationshipDict)
+                {
+                isfilter = "1";
                 //RESCUE MOVEMENT;check terminte/pension to prevent show up in human resource filter
                 if (RelationObjectClass == "E")
                 {
@@ -322,10 +322,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     string movetypeterminatecode = (movetypeterminate)["Value1"].ToString();
                     whereClause.Clear();
 
-                    // Only the first relationship row's employee is checked, so the decision made
-                    // for that one employee applies to every row returned by this call.
-                    var empdict = OrmRelationshipDict.FirstOrDefault();
-                    var empcode = (empdict)["RelationshipObject"];
+                    var empcode = (_dict)["RelationshipObject"];
 
 
                     //last movement of employee by period
@@ -418,8 +415,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                 if (isfilter == "1")
                 {
 
-                    foreach (var _dict in OrmRelationshipDict)
-                    {
                         OrmRelationship _Relationship = new OrmRelationship();
                         _Relationship.StartDate = (_dict)["StartDate"].ToString();
                         _Relationship.EndDate = (_dict)["EndDate"].ToString();
@@ -436,7 +431,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         _Relationship.ChangeBy = (_dict)["ChangeBy"].ToString();
                         _Relationship.ChangeDate = (_dict)["ChangeDate"].ToString();
                         result.Add(_Relationship);
-                    }
+                }
                 }
             }
             return result;

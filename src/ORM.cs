@@ -385,9 +385,12 @@ namespace SoldeVex.PriveBex.Business.ORM
             IEnumerable<Dictionary<string, object>> hasil = db.GetData("PHROM0002", listWhere);
 			if (hasil.Count() > 0)
 			{
+				foreach (Dictionary<string, object> kolom in hasil)
+				{
+				termination = "1";
 				// The termination and pension checks run only when the related class is exactly
-				// "E", and they look at the RelationshipObject of the first returned row only; the
-				// outcome then keeps or drops every row of the result together.
+				// "E", and they look at the RelationshipObject of each row; the outcome keeps or
+				// drops the rows of that employee only.
 				if ( RelationObjectClass == "E")
 				{
 					// filter by termination
@@ -404,7 +407,6 @@ namespace SoldeVex.PriveBex.Business.ORM
 					Dictionary<string, object> kolomterm = db.GetData("PCMEPGENPARAM", listWhere).FirstOrDefault();
 					string mov_typeterm = kolomterm["Value1"].ToString();
 					listWhere.Clear();
-					Dictionary<string, object> kolom = hasil.FirstOrDefault();
 					// The value is passed on as the raw object from the row, not as a string, so
 					// the EmployeeID clause compares with whatever type the relationship table
 					// returned.
@@ -417,9 +419,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 					// row outside that window does not count.
 					listWhere.Add(new WhereClause() { FieldName = "MovementType", Operator = WhereClauseOperator.Equal, TargetValue = mov_typeterm });
                     IEnumerable<Dictionary<string, object>> hasilterm = db.GetData("PHRPA0002", listWhere);
-					// Any matching assignment row sets termination to "0", which suppresses the
-					// whole result, so the method then returns an empty list even though
-					// relationship rows were found.
+					// Any matching assignment row sets termination to "0", which drops this row.
 					if ( hasilterm.Count()!=0 )
 					{
 						termination = "0";
@@ -456,8 +456,6 @@ namespace SoldeVex.PriveBex.Business.ORM
 				// and for "E" when neither movement type is found on the date.
 				if (termination == "1")
 				{
-					foreach (Dictionary<string, object> kolom in hasil)
-					{
 						OrmRelationship item = new OrmRelationship();
 						item.StartDate = kolom["StartDate"].ToString();
 						item.EndDate = kolom["EndDate"].ToString();
@@ -474,7 +472,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 						item.ChangeBy = kolom["ChangeBy"].ToString();
 						item.ChangeDate = kolom["ChangeDate"].ToString();
 						oReturn.Add(item);
-					}
+				}
 				}
 			}
 			return oReturn;

@@ -68,7 +68,7 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 		}
 
 		[Fact]
-		public void EmployeeRelationshipsDropOnATerminateOrPensionMovement()
+		public void EmployeeRelationshipsDropOnlyForTheEmployeeWithATerminateOrPensionMovement()
 		{
 			Insert("PCMEPGENPARAM", new { Parameter = "HR_MOV_TYPE_TERMINATE", Value1 = "TERM" });
 			Insert("PCMEPGENPARAM", new { Parameter = "HR_MOV_TYPE_PENSION", Value1 = "PENS" });
@@ -78,11 +78,13 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 			Assert.Single(Orm.GetOrmRelationship(Day, "P", "A", "008", "E"), r => r.ObjectID == "P1");
 
 			Insert("PHRPA0002", new { EmployeeID = "E1", MovementType = "TERM", StartDate = "20240601", EndDate = "99991231" });
-			Assert.Empty(Orm.GetOrmRelationship(Day, "P", "A", "008", "E"));
-			Assert.NotEmpty(Orm.GetOrmRelationship("20240531", "P", "A", "008", "E"));
+			Assert.Equal("P2", Assert.Single(Orm.GetOrmRelationship(Day, "P", "A", "008", "E")).ObjectID);
+			Assert.Equal("P2", Assert.Single(Orm.GetOrmRelationshipPeriode(Day, Day, "P", "A", "008", "E", "")).ObjectID);
+			Assert.Equal("P2", Assert.Single(Orm.GetOrmRelationshipByPeriod(Day, Day, "P", "A", "008", "E", "")).ObjectID);
+			Assert.Equal(2, Orm.GetOrmRelationship("20240531", "P", "A", "008", "E").Count);
 
-			Query("UPDATE PHRPA0002 SET MovementType = 'PENS' WHERE MovementType = 'TERM'");
-			Assert.Empty(Orm.GetOrmRelationship(Day, "P", "A", "008", "E"));
+			Query("UPDATE PHRPA0002 SET MovementType = 'PENS', EmployeeID = 'E2' WHERE MovementType = 'TERM'");
+			Assert.Equal("P1", Assert.Single(Orm.GetOrmRelationship(Day, "P", "A", "008", "E")).ObjectID);
 		}
 
 		[Fact]

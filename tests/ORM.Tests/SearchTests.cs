@@ -42,12 +42,20 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 		public void SearchKeepsAuthorizedObjectsAndPagesAfterCounting()
 		{
 			EnableAuthorization();
-			var result = Orm.SearchByObject(Day, "99991231", "", "P", "P", "Clerk", "", "M1", "O-P", "1", "0", "10", Token);
+			// P3 left the listed unit O1 in 2022; P4 ended there in 2022.
+			Relate("O", "O1", "P", "P3", type: "002", end: "20221231");
+			Insert("PHROM0001", new { ObjectID = "P4", ObjectClass = "P", ObjectDescription = "Clerk retired", StartDate = "20000101", EndDate = "20221231" });
+			Relate("O", "O1", "P", "P4", type: "002", end: "20221231");
+			var result = Orm.SearchByObject("20250101", "20251231", "", "P", "P", "Clerk", "", "M1", "O-P", "1", "0", "10", Token);
 			Assert.Equal(new[] { "P2" }, ((List<Dictionary<string, object>>)result.data).Select(r => r["ObjectID"]));
 
-			result = Orm.SearchByObject(Day, "99991231", "P", "P", "P", "", "", "M1", "O-P", "1", "1", "1", Token);
+			result = Orm.SearchByObject("20250101", "20251231", "P", "P", "P", "", "", "M1", "O-P", "1", "1", "1", Token);
 			Assert.Equal(2, result.totalRecords);
 			Assert.Equal("P2", Assert.Single((List<Dictionary<string, object>>)result.data)["ObjectID"]);
+
+			Insert("SUSERAUTH", new { UserID = "U1", MenuID = "M1", ObjectClass = "O", FieldName = "ObjectID", Value = "O1" });
+			result = Orm.SearchByObject("20250101", "20251231", "", "O", "O", "", "", "M1", "O-O", "1", "0", "10", Token);
+			Assert.Equal(new[] { "O1", "O2" }, ((List<Dictionary<string, object>>)result.data).Select(r => r["ObjectID"]));
 		}
 
 		[Fact]
@@ -64,6 +72,12 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 			ids = "";
 			Orm.SearchByObjectValidation("20000101", "99991231", "", "P", "P", "Clerk e", "", "M1", "O-P", "1", "0", "10", Token, ref data, ref ids);
 			Assert.Equal("", ids);
+
+			Insert("PHROM0001", new { ObjectID = "P5", ObjectClass = "P", ObjectDescription = "New", StartDate = "20240301", EndDate = "99991231" });
+			Relate("O", "O1", "P", "P5", type: "002", start: "20240301");
+			ids = "";
+			Orm.SearchByObjectValidation("20240101", "20241231", "", "P", "P", "", "", "M1", "O-P", "1", "0", "10", Token, ref data, ref ids);
+			Assert.Equal("P5", ids);
 		}
 
 		[Fact]

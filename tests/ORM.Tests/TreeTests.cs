@@ -89,6 +89,9 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 			Assert.Equal(new[] { "O2", "P1", "P2" }, byPeriod.children.Select(c => c.ObjectId).OrderBy(x => x));
 			Assert.Equal("", error);
 			Assert.Contains("P3", Orm.GetObjectORMByPeriod("O", "O1", "ORG", "20240101", "20251231", Token, ref error)[0].children.Select(c => c.ObjectId));
+
+			Assert.Equal("O1", Assert.Single(Orm.GetRelObjectTreeAsyncPeriode("", "O", "ORG", "20240101", "20241231", Token)).ObjectId);
+			Assert.Equal("O1", Assert.Single(Orm.GetRelObjectTreeAsyncByPeriod("", "O", "ORG", "20240101", "20241231", Token)).ObjectId);
 		}
 
 		[Fact]
