@@ -1131,6 +1131,13 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     }
 
                                 }
+                                else
+                                {
+                                    // Without staff boxes, a reporting line to a staff position
+                                    // ends on its unit's box.
+                                    foreach (var dEmp in dsPosition.Tables[0].Select(otherRoot))
+                                        tempList.Add(new OrgChartContract { ObjectID = "P" + JSONHelper.GetFieldValueAsString(dEmp, "ObjectID"), ID = styleDD });
+                                }
 
                                 // This call's connectors are added to those nested calls stored.
                                 Annotations += AnnotationsList.ToString();
@@ -1171,7 +1178,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     case '\r': sb.Append("\\r"); break;
                     case '\t': sb.Append("\\t"); break;
                     default:
-                        if (c < 0x20 || c == '<' || c == '>' || c == '&' || c == '\u2028' || c == '\u2029')
+                        if (c < 0x20 || c == '<' || c == '>' || c == '&' || c == ')' || c == '\u2028' || c == '\u2029')
                             sb.Append("\\u").Append(((int)c).ToString("x4"));
                         else
                             sb.Append(c);

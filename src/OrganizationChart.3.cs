@@ -174,8 +174,15 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 // node. Other head-flagged rows are not drawn, because the staff
                                 // loop takes only rows with '0'.
                                 DataRow firstPosition = ds_.Tables[0].Select("PositionHead='1'").FirstOrDefault();
+                                // A unit already on the chart through GetRoot is not drawn again;
+                                // its staff and children hang under that node.
+                                OrgChartContract drawnUnit = tempList.FirstOrDefault(x => x.ObjectID == "O" + JSONHelper.GetFieldValueAsString(item, "ObjectID"));
 
-                                if (firstPosition != null)
+                                if (drawnUnit != null)
+                                {
+                                    parent_linkTo = drawnUnit.ID;
+                                }
+                                else if (firstPosition != null)
                                 {
                                     employeeID = "";
                                     if (!string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(firstPosition, "EmployeeID")))
@@ -780,10 +787,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             // behind, so GetRoot has to finish with LastID on the
                                             // supervisor's node.
                                             LastID = LastID + 1;
-                                            // temp_looping is a value parameter. This increment
-                                            // and the ones below move the layer_type index for the
-                                            // rest of this call only, and never for the caller.
-                                            temp_looping++;
                                             GetRoot(StartDate, EndDate, AdditionalSupervisor1, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                             parent_linkFrom = LastID;
                                             // The boxes GetRoot built for the supervisor are
@@ -832,7 +835,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         else
                                         {
                                             LastID = LastID + 1;
-                                            temp_looping++;
                                             GetRoot(StartDate, EndDate, AdditionalSupervisor2, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                             parent_linkFrom = LastID;
                                             stringBuilder.Append(Root);
@@ -873,7 +875,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         else
                                         {
                                             LastID = LastID + 1;
-                                            temp_looping++;
                                             GetRoot(StartDate, EndDate, AdditionalSupervisor3, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                             parent_linkFrom = LastID;
                                             stringBuilder.Append(Root);
@@ -1243,7 +1244,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 else
                                                 {
                                                     LastID += 1;
-                                                    temp_looping++;
                                                     GetRoot(StartDate, EndDate, AdditionalSupervisor1, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                                     parent_linkFrom = LastID;
                                                     stringBuilder.Append(Root);
@@ -1282,7 +1282,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 else
                                                 {
                                                     LastID += 1;
-                                                    temp_looping++;
                                                     GetRoot(StartDate, EndDate, AdditionalSupervisor2, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                                     parent_linkFrom = LastID;
                                                     stringBuilder.Append(Root);
@@ -1322,7 +1321,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 else
                                                 {
                                                     LastID += 1;
-                                                    temp_looping++;
                                                     GetRoot(StartDate, EndDate, AdditionalSupervisor3, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref LastID, ref tempList, ref Annotations, false, Download, layer_type, temp_looping);
                                                     parent_linkFrom = LastID;
                                                     stringBuilder.Append(Root);
@@ -1357,16 +1355,24 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     }
                                 }
                             }
+                            else
+                            {
+                                // Without staff boxes, a reporting line to a staff position
+                                // ends on its unit's node.
+                                foreach (DataRow item1 in ds_.Tables[0].Select("PositionHead = '0'"))
+                                    tempList.Add(new OrgChartContract { ObjectID = "P" + JSONHelper.GetFieldValueAsString(item1, "ObjectID"), ID = parent_linkTo });
+                            }
 
                             // Cleared per unit so the next unit's head and staff titles do not
                             // inherit this one.
                             titleParam = "";
-                            // stringBuilder and linkTemp are never cleared between units. Child
-                            // and Annotations therefore pick up the text of earlier siblings
-                            // again, and the childTemp check below keeps a repeated item from
-                            // being written twice.
+                            // stringBuilder is never cleared between units. Child therefore
+                            // picks up the text of earlier siblings again, and the childTemp
+                            // check below keeps a repeated item from being written twice.
+                            // Connectors have no such check, so linkTemp is cleared per unit.
                             Child = string.Concat(Child, stringBuilder.ToString());
                             Annotations = string.Concat(Annotations, linkTemp.ToString());
+                            linkTemp.Clear();
                             // Leaves one chart ID unused between a unit and its children. For
                             // example, with the head node at 7, LastID becomes 8 here and the
                             // first child node becomes 9.
@@ -1376,11 +1382,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                             // already on the chart through GetRoot, the children attach to that
                             // earlier node.
                             int parent_linkFrom1 = Enumerable.ToList(Enumerable.Where(tempList, x => x.ObjectID == ("O" + mainObjectID))).FirstOrDefault().ID;
-                            // Each sibling's subtree starts one layer_type index further on. For
-                            // example, starting at 0 with two siblings and no supervisor lookups,
-                            // the first recursion gets 1 and the second gets 2.
-                            temp_looping++;
-                            GetChild(StartDate, EndDate, mainObjectID, parent_linkFrom1, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref Child, ref LastID, ref tempList, ref Annotations, Download, layer_type, temp_looping, mainRoot);
+                            // The units one level down take the next layer_type index; every
+                            // sibling's subtree gets the same one.
+                            GetChild(StartDate, EndDate, mainObjectID, parent_linkFrom1, WithStaff, ReportingLine, LevelColor, Template, ChartSetting, ref Root, ref Child, ref LastID, ref tempList, ref Annotations, Download, layer_type, temp_looping + 1, mainRoot);
 
                             // Text from the recursion is added to this call's running totals, and
                             // the totals are handed back through Root and Child.
@@ -1398,7 +1402,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                 string Second = Child;
                 // Splits Child into items at each ')'. Item text cannot contain a raw ')' because
-                // EncodeChartText escapes it. For example, "\r\nnew A({..}),\r\nnew B({..}),"
+                // EncodeChartText and EncodeScriptString escape it. For example, "\r\nnew A({..}),\r\nnew B({..}),"
                 // becomes "\r\nnew A({..}", ",\r\nnew B({..}" and ",".
                 string[] splittedData = Second.Split((char)41);
 

@@ -12,8 +12,9 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 {
 	/// <summary>
 	/// Unit U1 (level 1): head H1 held by Ann, staff S1 vacant reporting also to HX, the head of UX
-	/// (held by Dan) outside U1. Child unit U2 (level 2): head H2 held by Bob. Child unit U3: head
-	/// H3 vacant with Cid acting, reporting also to H1.
+	/// (held by Dan) outside U1, and to H2. Child unit U2 (level 2): head H2 held by Bob reporting
+	/// also to HX, staff S2 vacant; below it U4 (level 3) with head H4 vacant reporting also to S2.
+	/// Child unit U3: head H3 vacant with Cid acting, reporting also to S1.
 	/// </summary>
 	public class ChartTests : TestDb
 	{
@@ -22,18 +23,22 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 		public ChartTests()
 		{
 			Insert("SUSERSESSION", new { Token, UserID = "U1", LangId = "EN" });
-			foreach (var u in new[] { new { Id = "U1", Name = "Board", Level = "1", Cc = "CC1" }, new { Id = "U2", Name = "Sales", Level = "2", Cc = "CC2" }, new { Id = "U3", Name = "Audit", Level = "2", Cc = "CC3" }, new { Id = "UX", Name = "Group", Level = "0", Cc = "CCX" } })
+			foreach (var u in new[] { new { Id = "U1", Name = "Board", Level = "1", Cc = "CC1" }, new { Id = "U2", Name = "Sales", Level = "2", Cc = "CC2" }, new { Id = "U3", Name = "Audit", Level = "2", Cc = "CC3" },
+				new { Id = "UX", Name = "Group", Level = "0", Cc = "CCX" }, new { Id = "U4", Name = "Field sales", Level = "3", Cc = "CC4" } })
 			{
 				Insert("PHROM0001", new { ObjectID = u.Id, ObjectClass = "O", ObjectDescription = u.Name, StartDate = "20000101", EndDate = "99991231" });
 				Insert("PHROM0004", new { ObjectID = u.Id, ObjectClass = "O", OrganizationLevel = u.Level, CostCenter = u.Cc, StartDate = "20000101", EndDate = "99991231" });
 			}
 			Relate("O", "U1", "O", "U2", type: "001");
 			Relate("O", "U1", "O", "U3", type: "001");
-			foreach (var p in new[] { new { Id = "H1", Unit = "U1", Name = "Chair", Head = "1", Sup = "" }, new { Id = "S1", Unit = "U1", Name = "Secretary", Head = "0", Sup = "HX" },
-				new { Id = "H2", Unit = "U2", Name = "Sales head", Head = "1", Sup = "" }, new { Id = "H3", Unit = "U3", Name = "Audit head", Head = "1", Sup = "H1" }, new { Id = "HX", Unit = "UX", Name = "Group head", Head = "1", Sup = "" } })
+			Relate("O", "U2", "O", "U4", type: "001");
+			foreach (var p in new[] { new { Id = "H1", Unit = "U1", Name = "Chair", Head = "1", Sup = "", Sup2 = "" }, new { Id = "S1", Unit = "U1", Name = "Secretary", Head = "0", Sup = "HX", Sup2 = "H2" },
+				new { Id = "H2", Unit = "U2", Name = "Sales head", Head = "1", Sup = "HX", Sup2 = "" }, new { Id = "S2", Unit = "U2", Name = "Sales clerk", Head = "0", Sup = "", Sup2 = "" },
+				new { Id = "H3", Unit = "U3", Name = "Audit head", Head = "1", Sup = "S1", Sup2 = "" }, new { Id = "H4", Unit = "U4", Name = "Field head", Head = "1", Sup = "S2", Sup2 = "" },
+				new { Id = "HX", Unit = "UX", Name = "Group head (CFO) Norway", Head = "1", Sup = "", Sup2 = "" } })
 			{
 				Insert("PHROM0001", new { ObjectID = p.Id, ObjectClass = "P", ObjectDescription = p.Name, PositionHead = p.Head, StartDate = "20000101", EndDate = "99991231" });
-				Insert("PHROM0006", new { ObjectID = p.Id, ObjectClass = "P", Job = "J-" + p.Id, AdditionalSupervisor1 = p.Sup, StartDate = "20000101", EndDate = "99991231" });
+				Insert("PHROM0006", new { ObjectID = p.Id, ObjectClass = "P", Job = "J-" + p.Id, AdditionalSupervisor1 = p.Sup, AdditionalSupervisor2 = p.Sup2, StartDate = "20000101", EndDate = "99991231" });
 				Relate("O", p.Unit, "P", p.Id, type: "002");
 			}
 			foreach (var e in new[] { new { Id = "E1", Name = "Ann", Pos = "H1" }, new { Id = "E2", Name = "Bob", Pos = "H2" }, new { Id = "E3", Name = "Cid", Pos = "" }, new { Id = "E4", Name = "Dan", Pos = "HX" } })
@@ -76,7 +81,19 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 		{
 			string items = script.Substring(0, script.IndexOf("var annotations", StringComparison.Ordinal));
 			return items.Split("new primitives.orgdiagram.ItemConfig(").Skip(1)
-				.Select(box => Regex.Matches(box, @"(\w+):\s*(?:""([^""]*)""|([^,\r\n]*)),").ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value + m.Groups[3].Value)).ToArray();
+				.Select(box => Regex.Matches(box, @"(\w+):\s*(?:""([^""]*)""|([^,\r\n]*)),").ToDictionary(m => m.Groups[1].Value, m => Regex.Unescape(m.Groups[2].Value + m.Groups[3].Value))).ToArray();
+		}
+
+		/// <summary>Boxes and connectors ("from>to") of a script; every box id and connector appears once and ends on a box.</summary>
+		private static (Dictionary<string, string>[] Boxes, string[] Connectors) ChartParts(string script)
+		{
+			var boxes = Items(script);
+			var connectors = Regex.Matches(script, @"fromItem:(\d+) ,\s*toItem: (\d+),").Select(m => m.Groups[1].Value + ">" + m.Groups[2].Value).ToArray();
+			var ids = boxes.Select(b => b["id"]).ToList();
+			Assert.Equal(ids.Distinct(), ids);
+			Assert.Equal(connectors.Distinct(), connectors);
+			Assert.All(connectors, c => Assert.All(c.Split('>'), id => Assert.Contains(id, ids)));
+			return (boxes, connectors);
 		}
 
 		private static string Generate(bool download, string staff = "1", string unit = "U1")
@@ -94,17 +111,20 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 		public void ChartScriptHasABoxPerPositionWithTitlesFieldsColorsAndReportingLines()
 		{
 			string script = Generate(false);
-			var boxes = Items(script);
-			Assert.Equal(new[] { "0::E1 - Ann:Chair:CC1:J-H1:Navy", "1:0:Vacant:Secretary:J-S1:CC1:Navy", "3:0:E4 - Dan:Group head:CCX:J-HX:black",
-				"4:0:E2 - Bob:Sales head:CC2:J-H2:Green", "6:0:* E3-Cid:Audit head:CC3:J-H3:Green" },
+			var (boxes, connectors) = ChartParts(script);
+			Assert.Equal(new[] { "0::E1 - Ann:Chair:CC1:J-H1:Navy", "1:0:Vacant:Secretary:J-S1:CC1:Navy", "3:0:E4 - Dan:Group head (CFO) Norway:CCX:J-HX:black",
+				"5:0:E2 - Bob:Sales head:CC2:J-H2:Green", "6:5:Vacant:Sales clerk:J-S2:CC2:Green", "8:5:Vacant:Field head:CC4:J-H4:black", "10:0:* E3-Cid:Audit head:CC3:J-H3:Green" },
 				boxes.Select(b => string.Join(":", b["id"], b["parent"] == "null" ? "" : b["parent"], b["title"], b["description"], b["Custom1"], b["Custom2"], b["itemTitleColor"].Split('.').Last())));
 			Assert.Equal("/Devt/GetFileData?FileName=ann.png&download=false", boxes[0]["image"]);
 			Assert.False(boxes[1].ContainsKey("image"));
-			var connectors = Regex.Matches(script, @"fromItem:(\d+) ,\s*toItem: (\d+),").Select(m => m.Groups[1].Value + ">" + m.Groups[2].Value);
-			Assert.Equal(new[] { "1>3", "6>0" }, connectors);
+			Assert.Equal(new[] { "1>3", "1>5", "5>3", "8>6", "10>1" }, connectors.OrderBy(c => c.Length).ThenBy(c => c));
 
 			Assert.Equal(script, Generate(false));
-			Assert.DoesNotContain(Items(Generate(false, staff: "0")), b => b["title"] == "Vacant");
+			// Without staff boxes, reporting lines to staff end on their unit's box; "H-V" places the children of every unit of the first level vertically.
+			(boxes, connectors) = ChartParts(Generate(false, staff: "0"));
+			Assert.Equal(new[] { "0:", "1:0", "3:0", "5:1", "7:0" }, boxes.Select(b => b["id"] + ":" + (b["parent"] == "null" ? "" : b["parent"])));
+			Assert.Equal(new[] { "1>3", "5>1", "7>0" }, connectors.OrderBy(c => c));
+			Assert.Equal(new[] { "1", "3", "7" }, boxes.Where(b => b.ContainsKey("childrenPlacementType")).Select(b => b["id"]));
 			var missing = Chart.GenerateItemChart(Day, "", "U9", "T1", false, "H-V", "1", Token);
 			Assert.Equal((false, "Root Not Found"), (missing.success, missing.message.text));
 		}
