@@ -118,7 +118,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     if (dtItemList == null)
                     {
                         message = GetMessage.GetMessageWithParam("000005", user.LangId, "Unexpected File Format or Template.");
-                        throw new Exception(errorMessages);
+                        throw new Exception(message.text);
                     }
                     foreach (DataRow row in dtItemList.Rows)
                     {

@@ -283,8 +283,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                 {
                     var relPosToEmp = OrmPosEmp.Where(x => x.ObjectID == item.ObjectId).AsEnumerable();
 
-                    PCMEPGENPARAM emp_stat_terminate_code = instance.GetPCMEPGENPARAM("OCCUPIEDRANGEDAYFROMVACANT").FirstOrDefault();
-                    string emp_stat_code_terminate = emp_stat_terminate_code.Value1;
+                    PCMEPGENPARAM emp_stat_terminate_code = instance.GetPCMEPGENPARAM("EMPSTATTERMINATECODE").FirstOrDefault();
+                    string emp_stat_code_terminate = emp_stat_terminate_code?.Value1;
                     PCMEPGENPARAM range_day = instance.GetPCMEPGENPARAM("OCCUPIEDRANGEDAYFROMVACANT").FirstOrDefault();
                     string str_range_day = range_day.Value1;
                     int row_day;
@@ -343,6 +343,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                     // outside that list. One such row makes it occupied.
                     string queryVacantPost = "SELECT  *   FROM    dbo.PHRPA0002   WHERE   StartDate <= '" + EscapeSqlValue(now8) + "'           AND EndDate >= '" + EscapeSqlValue(now8) + "'           AND Position = '" + EscapeSqlValue(item.ObjectId) + "'           AND EmployeeStatus NOT IN (" + emp_status_pending + " )";
                     var resVacantPost = dbAccess.ExecuteToDictionary(inParams, ref outParams, queryVacantPost, ref error);
+                    if (!string.IsNullOrEmpty(error))
+                        throw new Exception(error);
                     if (resVacantPost.Count() == 0)
                     {
                         IsVacant = true;

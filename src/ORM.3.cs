@@ -110,6 +110,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 }
                 catch (Exception e)
                 {
+                    throw;
                 }
             }
             return resultTrees;
@@ -170,7 +171,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     StartDate = x.StartDate,
                                     EndDate = x.EndDate,
                                     expanded = true,
-                                    iconCls = iconCls.Icon.ToString(),
+                                    iconCls = iconCls?.Icon.ToString(),
                                     children = child,
                                     leaf = false
                                 }).ToList();

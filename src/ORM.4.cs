@@ -72,7 +72,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     {
                         // Only the first relationship row is compared against every authorised
                         // entry; any further rows returned by the query are not consulted.
-                        Dictionary<string, object> ormR = ddOrmR.FirstOrDefault();
+                        Dictionary<string, object> ormR = new Dictionary<string, object>(ddOrmR.FirstOrDefault());
 
                         if (ormR["ObjectID"].ToString() == da["ObjectID"].ToString())
                         {
@@ -92,7 +92,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                             {
                                 // The row's ObjectID and ObjectClass keys are removed first
                                 // because Dictionary.Add throws on a duplicate key; the parent's
-                                // ID and class then take their place in the same row.
+                                // ID and class then take their place in this entry's copy of the
+                                // row, so the next entry still sees the checked object.
                                 ormR.Remove("ObjectID");
                                 ormR.Remove("ObjectClass");
                                 ormR.Add("ObjectID", ormR["RelationshipObject"]);
@@ -286,10 +287,9 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
             catch (Exception)
             {
-
+                throw;
             }
 
-            // On any exception, the nodes added up to that point are returned.
             return rObj;
         }
 

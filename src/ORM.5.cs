@@ -235,8 +235,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                     #region Membuat posisi vacant
                     // Value1 of this parameter is used as the employee status that excludes an
                     // assignment from occupying the position.
-                    PCMEPGENPARAM enparam = instance.GetPCMEPGENPARAM("OCCUPIEDRANGEDAYFROMVACANT").FirstOrDefault();
-                    string emp_stat_code_terminate = enparam.Value1;
+                    PCMEPGENPARAM enparam = instance.GetPCMEPGENPARAM("EMPSTATTERMINATECODE").FirstOrDefault();
+                    string emp_stat_code_terminate = enparam?.Value1;
 
                     PCMEPGENPARAM param = instance.GetPCMEPGENPARAM("OCCUPIEDRANGEDAYFROMVACANT")
                                                                                          .FirstOrDefault();
@@ -475,6 +475,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 + " ON TblAV.Organization = TblOrg.ObjectID";
 
             List<Dictionary<string, object>> result = dbAccess.ExecuteToDictionary(parameters, ref filterParameters, strSQL, ref errorMsg);
+            if (!string.IsNullOrEmpty(errorMsg))
+                throw new Exception(errorMsg);
 
             if (result.Count > 0)
             {

@@ -169,8 +169,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 // The same child list is attached to every node, since it is computed once for the
                 // object and class rather than per node.
                 var child_ = GetRelObjectTreeAsyncPeriode(@object, @class, tree_struct_code, sdate, edate, Token);
-                // Throws if no Phrcm0001 row exists for the class, because Icon is then read from
-                // null; the catch turns that into errorMessage and an empty result.
+                // Without a Phrcm0001 row for the class the nodes get no icon.
                 var Phrcm0001 = GetPhrcm0001(@class).FirstOrDefault();
 
                 var childs = OrmObjects.OrderByDescending(x => x.EndDate)
@@ -185,7 +184,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         StartDate = x.StartDate,
                         EndDate = x.EndDate,
                         expanded = true,
-                        iconCls = Phrcm0001.Icon.ToString(),
+                        iconCls = Phrcm0001?.Icon.ToString(),
                         children = child_,
                         leaf = false
                     }).ToList();
@@ -201,7 +200,7 @@ namespace SoldeVex.PriveBex.Business.ORM
         }
         /// <summary>
         /// Builds the related objects for a structure and period. Returns an empty list for an
-        /// unknown token, and any exception is swallowed, leaving whatever was collected before it.
+        /// unknown token; any exception goes to the caller.
         /// </summary>
         public List<ObjectTree> GetRelObjectTreeAsyncPeriode(string @object, string @class, string rel_structure_code, string keyStartDate, string keyEndDate, string Token)
         {
@@ -225,8 +224,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     RelStructurePaths = RelStructurePaths.Where(x => x.RelationDirectory == "A").ToList();
                 }
 
-                // Throws when the structure has no direction "A" path; the exception is swallowed
-                // and the result is empty.
+                // Throws when the structure has no direction "A" path.
                 RelStructurePath first_rel_structure_path = RelStructurePaths.First();
 
                 // The shared instance field is replaced, and GetRootObjectOMPeriode reads it, so
@@ -316,7 +314,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
             catch (Exception ex)
             {
-
+                throw;
             }
 
             // With an object, only nodes linked to their parent with direction "A" are kept;

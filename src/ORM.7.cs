@@ -74,7 +74,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     conds.Clear();
                     conds.Add(new WhereClause() { FieldName = "Parameter", Operator = WhereClauseOperator.Equal, TargetValue = "HR_MOV_TYPE_TERMINATE" });
                     var moveType = db.GetData("PCMEPGENPARAM", conds).FirstOrDefault();
-                    string terminate = moveType["Value1"].ToString();
+                    string terminate = moveType?["Value1"].ToString();
                     conds.Clear();
                     object e_id = rows["RelationshipObject"];
 
@@ -333,6 +333,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                                  + " ) AS TblOrgDetail ";
 
             var rows = db.ExecuteToDictionary(dbParameters, ref dbParameters1, queryData, ref sqlQuery);
+            if (!string.IsNullOrEmpty(sqlQuery))
+                throw new Exception(sqlQuery);
             if (rows.Count > 0)
             {
                 foreach (var item in rows)
@@ -381,7 +383,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         StartDate = x.StartDate,
                         EndDate = x.EndDate,
                         expanded = true,
-                        iconCls = iconCls.Icon.ToString(),
+                        iconCls = iconCls?.Icon.ToString(),
                         children = child_,
                         leaf = false
                     }).ToList();

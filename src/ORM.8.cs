@@ -37,8 +37,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                         // steps at all.
                         rel_structures = rel_structures.Where(x => x.RelationDirectory == "A").ToList();
                     }
-                    // First() throws when the path is empty or has no "A" steps. The exception is
-                    // caught below and the caller gets an empty list.
+                    // First() throws when the path is empty or has no "A" steps; the exception goes
+                    // to the caller.
                     RelStructurePath first_rel_structure_path = rel_structures.First();
 
                     // Both branches differ only in passing @object, and with @object empty they
@@ -137,6 +137,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 }
                 catch (Exception)
                 {
+                    throw;
                 }
             }
             // With an object, only children reached through direction "A" are kept; without one,
@@ -315,11 +316,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                         Operator = WhereClauseOperator.OpEqual,
                         TargetValue = "HR_MOV_TYPE_TERMINATE"
                     });
-                    // FirstOrDefault returns null when the parameter row is absent, and the index
-                    // on the next line then throws. Unlike the pension lookup, there is no count
-                    // check here.
+                    // Without the parameter row the code is null, so no movement matches it and
+                    // only the pension check applies.
                     var movetypeterminate = db.GetData("PCMEPGENPARAM", whereClause).FirstOrDefault();
-                    string movetypeterminatecode = (movetypeterminate)["Value1"].ToString();
+                    string movetypeterminatecode = (movetypeterminate)?["Value1"].ToString();
                     whereClause.Clear();
 
                     var empcode = (_dict)["RelationshipObject"];

@@ -211,9 +211,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                     var relPosToEmp = OrmPosEmp.Where(x => x.ObjectID == item.ObjectId).AsEnumerable();
 
                     //start untuk pengecekan apakah posisi vacant atau tidak
-                    var MDPCMEPGENPARAM = instance.GetPCMEPGENPARAM("OCCUPIEDRANGEDAYFROMVACANT");
+                    var MDPCMEPGENPARAM = instance.GetPCMEPGENPARAM("EMPSTATTERMINATECODE");
                     var getCodeEmpStatus = MDPCMEPGENPARAM.FirstOrDefault();
-                    string emp_stat_code_terminate = getCodeEmpStatus.Value1;
+                    string emp_stat_code_terminate = getCodeEmpStatus?.Value1;
 
                     var MDPCMEPGENPARAMTERMINATE = instance.GetPCMEPGENPARAM("OCCUPIEDRANGEDAYFROMVACANT");
                     var getDayOccupiedVacant = MDPCMEPGENPARAMTERMINATE.FirstOrDefault();
@@ -288,6 +288,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                                            AND EmployeeStatus NOT IN (" + emp_stat_code + " )";
 
                     var getDatapa02 = dBHelper.ExecuteToDictionary(arg1, ref outArg, queryPa02, ref strError).ToList().Count;
+                    if (!string.IsNullOrEmpty(strError))
+                        throw new Exception(strError);
 
                     if (getDatapa02 == 0)
                     {

@@ -401,11 +401,11 @@ namespace SoldeVex.PriveBex.Business.ORM
 						Operator = WhereClauseOperator.Equal,
 						TargetValue = "HR_MOV_TYPE_TERMINATE",
 					});
-					// FirstOrDefault yields null when no HR_MOV_TYPE_TERMINATE parameter row
-					// exists, so the Value1 read below needs that row to be present; the parameter
-					// is matched on its name only, with no date window.
+					// Without an HR_MOV_TYPE_TERMINATE parameter row the movement type is null, no
+					// assignment matches it and only the pension check applies; the parameter is
+					// matched on its name only, with no date window.
 					Dictionary<string, object> kolomterm = db.GetData("PCMEPGENPARAM", listWhere).FirstOrDefault();
-					string mov_typeterm = kolomterm["Value1"].ToString();
+					string mov_typeterm = kolomterm?["Value1"].ToString();
 					listWhere.Clear();
 					// The value is passed on as the raw object from the row, not as a string, so
 					// the EmployeeID clause compares with whatever type the relationship table

@@ -85,6 +85,12 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 
 			Query("UPDATE PHRPA0002 SET MovementType = 'PENS', EmployeeID = 'E2' WHERE MovementType = 'TERM'");
 			Assert.Equal("P1", Assert.Single(Orm.GetOrmRelationship(Day, "P", "A", "008", "E")).ObjectID);
+
+			// Without a terminate movement type, the pension rule still applies.
+			Query("DELETE FROM PCMEPGENPARAM WHERE Parameter = 'HR_MOV_TYPE_TERMINATE'");
+			Assert.Equal("P1", Assert.Single(Orm.GetOrmRelationship(Day, "P", "A", "008", "E")).ObjectID);
+			Assert.Equal("P1", Assert.Single(Orm.GetOrmRelationshipPeriode(Day, Day, "P", "A", "008", "E", "")).ObjectID);
+			Assert.Equal("P1", Assert.Single(Orm.GetOrmRelationshipByPeriod(Day, Day, "P", "A", "008", "E", "")).ObjectID);
 		}
 
 		[Fact]

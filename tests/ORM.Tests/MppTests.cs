@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Xunit;
 
@@ -36,6 +37,15 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 		{
 			var child = Assert.Single(Orm.GetRelObjectTreeAsyncMPP("O1", "O", "ORG", Day, Token));
 			Assert.Equal(("O2", "o-icon", "CC-O1", false), (child.ObjectId, child.iconCls, child.CostCenter, child.leaf));
+
+			// A position whose holder has a terminated status is vacant.
+			var paths = Orm.GetRelStructurePath("ORG").Where(p => p.RelationDirectory == "A").ToList();
+			var positions = new List<OrmObjectMPP> { new OrmObjectMPP { ObjectID = "P1", ObjectClass = "P", StartDate = "20000101", EndDate = "99991231" } };
+			bool Vacant() => Assert.Single(ORM.GetNextRelObjectAsyncMPP(paths, Orm.GetOrmRelationship(Day), Orm.GetOrmRelationship(Day, "O", "A", "002", "P"), Orm.GetOrmRelationship(Day, "P", "A", "003", "E"),
+				positions, Orm.GetPhrcm0001(), new ObjectTreeMPP { ObjectId = "O1", ObjectType = "O" }, Day)).IsVacant;
+			Assert.False(Vacant());
+			Query("UPDATE PHRPA0002 SET EmployeeStatus = '3'");
+			Assert.True(Vacant());
 		}
 
 		[Fact]

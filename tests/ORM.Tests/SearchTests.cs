@@ -36,6 +36,10 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 			Assert.True(Orm.CekORMAuth(Day, "99991231", auth, new Dictionary<string, object> { { "ObjectID", "P2" }, { "ObjectClass", "P" } }, "O-P", ref stop));
 			stop = false;
 			Assert.False(Orm.CekORMAuth(Day, "99991231", auth, new Dictionary<string, object> { { "ObjectID", "P3" }, { "ObjectClass", "P" } }, "O-P", ref stop));
+			// An entry after a non-matching one is still compared with the object itself.
+			stop = false;
+			var listed = new List<Dictionary<string, object>> { new Dictionary<string, object> { { "ObjectID", "O9" } }, new Dictionary<string, object> { { "ObjectID", "P3" } } };
+			Assert.True(Orm.CekORMAuth(Day, "99991231", listed, new Dictionary<string, object> { { "ObjectID", "P3" }, { "ObjectClass", "P" } }, "O-P", ref stop));
 		}
 
 		[Fact]

@@ -64,6 +64,8 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 			Assert.Equal("e-icon", holder.iconCls);
 			Assert.Equal("", error);
 
+			Assert.Empty(Orm.GetObjectORM("O", "O1", "NONE", Day, "", Token, ref error));
+			Assert.NotEqual("", error);
 			Assert.Empty(Orm.GetObjectORM("O", "O1", "ORG", Day, "", "unknown", ref error));
 			Assert.Equal("Session Expired", error);
 		}
