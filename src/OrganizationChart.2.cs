@@ -369,14 +369,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 int thumbnailWidth = 50;
                                                 int thumbnailHeight = 60;
                                                 Bitmap bmp;
-                                                Image img;
-                                                using (MemoryStream ms = new MemoryStream(fileContent))
-                                                {
-                                                    img = Image.FromStream(ms);
-                                                }
+                                                using MemoryStream ms = new MemoryStream(fileContent);
+                                                using Image img = Image.FromStream(ms);
 
-                                                Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
-                                                Graphics graphic = Graphics.FromImage(bitmap);
+                                                using Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
+                                                using Graphics graphic = Graphics.FromImage(bitmap);
                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
                                                 bmp = bitmap;
@@ -387,7 +384,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 _img_base64 = Convert.ToBase64String(img_byte);
                                                 string format = "data:image/png;base64,";
                                                 string image_show = format + _img_base64;
-                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show + "&download=false"));
+                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show));
                                             }
                                             else
                                             {
@@ -401,14 +398,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 int thumbnailWidth = 50;
                                                 int thumbnailHeight = 60;
                                                 Bitmap bmp;
-                                                Image img;
-                                                using (MemoryStream ms = new MemoryStream(fileContent))
-                                                {
-                                                    img = Image.FromStream(ms);
-                                                }
+                                                using MemoryStream ms = new MemoryStream(fileContent);
+                                                using Image img = Image.FromStream(ms);
 
-                                                Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
-                                                Graphics graphic = Graphics.FromImage(bitmap);
+                                                using Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
+                                                using Graphics graphic = Graphics.FromImage(bitmap);
                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
                                                 bmp = bitmap;
@@ -419,7 +413,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 _img_base64_empty = Convert.ToBase64String(img_byte);
                                                 string format = "data:image/png;base64,";
                                                 string image_show = format + _img_base64_empty;
-                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show + "&download=false"));
+                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show));
                                             }
                                         }
                                     }
@@ -445,7 +439,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         }
                                     }
 
-                                    OrganizationList.Append(string.Format(Environment.NewLine + "itemTitleColor: \"{0}\",", "primitives.common.Colors." + color));
+                                    OrganizationList.Append(string.Format(Environment.NewLine + "itemTitleColor: {0},", "primitives.common.Colors." + color));
                                     // A slot whose configured field is the literal "Employee"
                                     // shows the employee line built above ("ID - Name", "*
                                     // ID-Name" for an acting holder, or "Vacant"). Any other field
@@ -725,14 +719,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 int thumbnailWidth = 50;
                                                 int thumbnailHeight = 60;
                                                 Bitmap bmp;
-                                                Image img;
-                                                using (MemoryStream ms = new MemoryStream(fileContent))
-                                                {
-                                                    img = Image.FromStream(ms);
-                                                }
+                                                using MemoryStream ms = new MemoryStream(fileContent);
+                                                using Image img = Image.FromStream(ms);
 
-                                                Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
-                                                Graphics graphic = Graphics.FromImage(bitmap);
+                                                using Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
+                                                using Graphics graphic = Graphics.FromImage(bitmap);
                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
                                                 bmp = bitmap;
@@ -743,7 +734,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 _img_base64 = Convert.ToBase64String(img_byte);
                                                 string format = "data:image/png;base64,";
                                                 string image_show = format + _img_base64;
-                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show + "&download=false"));
+                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show));
                                             }
                                             else
                                             {
@@ -757,14 +748,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 int thumbnailWidth = 50;
                                                 int thumbnailHeight = 60;
                                                 Bitmap bmp;
-                                                Image img;
-                                                using (MemoryStream ms = new MemoryStream(fileContent))
-                                                {
-                                                    img = Image.FromStream(ms);
-                                                }
+                                                using MemoryStream ms = new MemoryStream(fileContent);
+                                                using Image img = Image.FromStream(ms);
 
-                                                Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
-                                                Graphics graphic = Graphics.FromImage(bitmap);
+                                                using Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
+                                                using Graphics graphic = Graphics.FromImage(bitmap);
                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
                                                 bmp = bitmap;
@@ -775,7 +763,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 _img_base64_empty = Convert.ToBase64String(img_byte);
                                                 string format = "data:image/png;base64,";
                                                 string image_show = format + _img_base64_empty;
-                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show + "&download=false"));
+                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show));
                                             }
                                         }
                                     }
@@ -799,7 +787,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         }
                                     }
 
-                                    OrganizationList.Append(string.Format(Environment.NewLine + "itemTitleColor: \"{0}\",", "primitives.common.Colors." + color));
+                                    OrganizationList.Append(string.Format(Environment.NewLine + "itemTitleColor: {0},", "primitives.common.Colors." + color));
                                     OrganizationList.Append(string.Format(Environment.NewLine + "title:\"{0}\",", EncodeScriptString(TitleL == "Employee" ? title : string.IsNullOrEmpty(TitleText) ? "" : TitleText)));
                                     OrganizationList.Append(string.Format(Environment.NewLine + "description:\"{0}\",", EncodeScriptString(DescriptionL == "Employee" ? title : string.IsNullOrEmpty(DescriptionText) ? "" : DescriptionText)));
                                     OrganizationList.Append(string.Format(Environment.NewLine + "Custom1:\"{0}\",", EncodeScriptString(Custom1L == "Employee" ? title : string.IsNullOrEmpty(Custom1Text) ? "" : Custom1Text)));
@@ -942,14 +930,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 int thumbnailWidth = 50;
                                                                 int thumbnailHeight = 60;
                                                                 Bitmap bmp;
-                                                                Image img;
-                                                                using (MemoryStream ms = new MemoryStream(fileContent))
-                                                                {
-                                                                    img = Image.FromStream(ms);
-                                                                }
+                                                                using MemoryStream ms = new MemoryStream(fileContent);
+                                                                using Image img = Image.FromStream(ms);
 
-                                                                Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
-                                                                Graphics graphic = Graphics.FromImage(bitmap);
+                                                                using Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
+                                                                using Graphics graphic = Graphics.FromImage(bitmap);
                                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
                                                                 bmp = bitmap;
@@ -960,7 +945,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 _img_base64 = Convert.ToBase64String(img_byte);
                                                                 string format = "data:image/png;base64,";
                                                                 string image_show = format + _img_base64;
-                                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show + "&download=false"));
+                                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show));
                                                             }
                                                             else
                                                             {
@@ -974,14 +959,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 int thumbnailWidth = 50;
                                                                 int thumbnailHeight = 60;
                                                                 Bitmap bmp;
-                                                                Image img;
-                                                                using (MemoryStream ms = new MemoryStream(fileContent))
-                                                                {
-                                                                    img = Image.FromStream(ms);
-                                                                }
+                                                                using MemoryStream ms = new MemoryStream(fileContent);
+                                                                using Image img = Image.FromStream(ms);
 
-                                                                Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
-                                                                Graphics graphic = Graphics.FromImage(bitmap);
+                                                                using Bitmap bitmap = new Bitmap(thumbnailWidth, thumbnailHeight);
+                                                                using Graphics graphic = Graphics.FromImage(bitmap);
                                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
                                                                 bmp = bitmap;
@@ -992,7 +974,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 _img_base64_empty = Convert.ToBase64String(img_byte);
                                                                 string format = "data:image/png;base64,";
                                                                 string image_show = format + _img_base64_empty;
-                                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show + "&download=false"));
+                                                                OrganizationList.Append(string.Format(Environment.NewLine + "image:\"{0}\",", image_show));
                                                             }
 
 
@@ -1017,7 +999,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                             }
                                                         }
                                                     }
-                                                    OrganizationList.Append(string.Format(Environment.NewLine + "itemTitleColor: \"{0}\",", "primitives.common.Colors." + color));
+                                                    OrganizationList.Append(string.Format(Environment.NewLine + "itemTitleColor: {0},", "primitives.common.Colors." + color));
                                                     OrganizationList.Append(string.Format(Environment.NewLine + "title:\"{0}\",", EncodeScriptString(TitleS == "Employee" ? title : string.IsNullOrEmpty(TitleText) ? "" : TitleText)));
                                                     OrganizationList.Append(string.Format(Environment.NewLine + "description:\"{0}\",", EncodeScriptString(DescriptionS == "Employee" ? title : string.IsNullOrEmpty(DescriptionText) ? "" : DescriptionText)));
                                                     OrganizationList.Append(string.Format(Environment.NewLine + "Custom1:\"{0}\",", EncodeScriptString(Custom1S == "Employee" ? title : string.IsNullOrEmpty(Custom1Text) ? "" : Custom1Text)));
@@ -1158,7 +1140,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
             catch
             {
-
+                throw;
             }
 
         }

@@ -136,9 +136,8 @@ namespace SoldeVex.PriveBex.Business.ORM
             if (checkPosition2_8 != null)
                 CustomPosition12Param = checkPosition2_8.field.ToString();
 
-            // Any exception in this block is swallowed by the empty catch at the end. The ref
-            // values keep whatever was appended before the failure, and files already written stay
-            // as they are.
+            // Any exception in this block goes to the caller. The ref values keep whatever was
+            // appended before the failure, and files already written stay as they are.
             try
             {
                 organiationLevelQuery = queryString.QueryGetUnitChild(ObjectID, StartDate, EndDate, ref sqlParameters);
@@ -153,6 +152,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                     {
                         foreach (DataRow item in datas)
                         {
+                            // Root starts empty per unit, so the total handed back below holds
+                            // each unit's text once and the next sibling does not add it again.
+                            Root = "";
                             // Matches the unit's OrganizationLevel against the LevelColor entries.
                             // An entry whose OrganizationLevel is not a string compares as null.
                             Dictionary<string, object> dictionary = ParallelEnumerable.AsParallel(LevelColor).Where(x => x["OrganizationLevel"] as string == JSONHelper.GetFieldValueAsString(item, "OrganizationLevel")).Select(x => x).FirstOrDefault();
@@ -315,7 +317,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     stringBuilder.Append(string.Format("" + Environment.NewLine
                                         + "parent: {0},", parent_));
                                     stringBuilder.Append(string.Format("" + Environment.NewLine
-                                        + "itemTitleColor: \"{0}\","
+                                        + "itemTitleColor: {0},"
                                         , "primitives.common.Colors." + colors));
 
                                     // Each head-node value is read from the head position row and
@@ -406,13 +408,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 // the proportions of the source.
                                                 int width = 50;
                                                 int height = 60;
-                                                Image sourceImage;
-                                                using (MemoryStream memoryStream = new MemoryStream(imageBytes))
-                                                {
-                                                    sourceImage = Image.FromStream(memoryStream);
-                                                }
-                                                Bitmap resizedImage = new Bitmap(width, height);
-                                                Graphics graphics = Graphics.FromImage(resizedImage);
+                                                using MemoryStream memoryStream = new MemoryStream(imageBytes);
+                                                using Image sourceImage = Image.FromStream(memoryStream);
+                                                using Bitmap resizedImage = new Bitmap(width, height);
+                                                using Graphics graphics = Graphics.FromImage(resizedImage);
                                                 graphics.InterpolationMode = InterpolationMode.High;
                                                 graphics.DrawImage(sourceImage, 0, 0, width, height);
                                                 Bitmap bmp1 = resizedImage;
@@ -424,7 +423,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 // so the later split on ')' is not disturbed.
                                                 string confirmT = $"data:image/png;base64,{pictId}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                    , confirmT + "&download=false"));
+                                                    , confirmT));
 
                                             }
                                             else
@@ -443,13 +442,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 byte[] imageBytes = (byte[])des["FileData"];
                                                 int width = 50;
                                                 int height = 60;
-                                                Image sourceImage;
-                                                using (MemoryStream memoryStream = new MemoryStream(imageBytes))
-                                                {
-                                                    sourceImage = Image.FromStream(memoryStream);
-                                                }
-                                                Bitmap resizedImage = new Bitmap(width, height);
-                                                Graphics graphics = Graphics.FromImage(resizedImage);
+                                                using MemoryStream memoryStream = new MemoryStream(imageBytes);
+                                                using Image sourceImage = Image.FromStream(memoryStream);
+                                                using Bitmap resizedImage = new Bitmap(width, height);
+                                                using Graphics graphics = Graphics.FromImage(resizedImage);
                                                 graphics.InterpolationMode = InterpolationMode.High;
                                                 graphics.DrawImage(sourceImage, 0, 0, width, height);
                                                 Bitmap bmp1 = resizedImage;
@@ -459,7 +455,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 base64String = pictId;
                                                 string confirmT = $"data:image/png;base64,{base64String}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                    , confirmT + "&download=false"));
+                                                    , confirmT));
                                             }
                                         }
 
@@ -563,7 +559,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     stringBuilder.Append(string.Format("" + Environment.NewLine
                                         + "parent: {0},", parent_));
                                     stringBuilder.Append(string.Format("" + Environment.NewLine
-                                        + "itemTitleColor: \"{0}\","
+                                        + "itemTitleColor: {0},"
                                         , "primitives.common.Colors." + colors));
 
                                     string TitlePosition1Param1 = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(firstPosition, TitlePosition1Param)) ? JSONHelper.GetFieldValueAsString(item, TitlePosition1Param) : JSONHelper.GetFieldValueAsString(firstPosition, TitlePosition1Param);
@@ -632,13 +628,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 byte[] imageBytes = (byte[])angka["FileData"];
                                                 int width = 50;
                                                 int height = 60;
-                                                Image sourceImage;
-                                                using (MemoryStream memoryStream = new MemoryStream(imageBytes))
-                                                {
-                                                    sourceImage = Image.FromStream(memoryStream);
-                                                }
-                                                Bitmap resizedImage = new Bitmap(width, height);
-                                                Graphics graphics = Graphics.FromImage(resizedImage);
+                                                using MemoryStream memoryStream = new MemoryStream(imageBytes);
+                                                using Image sourceImage = Image.FromStream(memoryStream);
+                                                using Bitmap resizedImage = new Bitmap(width, height);
+                                                using Graphics graphics = Graphics.FromImage(resizedImage);
                                                 graphics.InterpolationMode = InterpolationMode.High;
                                                 graphics.DrawImage(sourceImage, 0, 0, width, height);
                                                 Bitmap bmp1 = resizedImage;
@@ -647,7 +640,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 pictId = Convert.ToBase64String(noLogo);
                                                 string confirmT = $"data:image/png;base64,{pictId}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                    , confirmT + "&download=false"));
+                                                    , confirmT));
 
                                             }
                                             else
@@ -666,13 +659,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 byte[] imageBytes = (byte[])des["FileData"];
                                                 int width = 50;
                                                 int height = 60;
-                                                Image sourceImage;
-                                                using (MemoryStream memoryStream = new MemoryStream(imageBytes))
-                                                {
-                                                    sourceImage = Image.FromStream(memoryStream);
-                                                }
-                                                Bitmap resizedImage = new Bitmap(width, height);
-                                                Graphics graphics = Graphics.FromImage(resizedImage);
+                                                using MemoryStream memoryStream = new MemoryStream(imageBytes);
+                                                using Image sourceImage = Image.FromStream(memoryStream);
+                                                using Bitmap resizedImage = new Bitmap(width, height);
+                                                using Graphics graphics = Graphics.FromImage(resizedImage);
                                                 graphics.InterpolationMode = InterpolationMode.High;
                                                 graphics.DrawImage(sourceImage, 0, 0, width, height);
                                                 Bitmap bmp1 = resizedImage;
@@ -681,7 +671,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 base64String = Convert.ToBase64String(noLogo);
                                                 string confirmT = $"data:image/png;base64,{base64String}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                    , confirmT + "&download=false"));
+                                                    , confirmT));
                                             }
                                         }
 
@@ -1039,7 +1029,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                             + "id:{0},", LastID));
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
-                                            + "itemTitleColor: \"{0}\","
+                                            + "itemTitleColor: {0},"
                                             , "primitives.common.Colors." + colors));
 
                                         // Title and description are read from the staff row and
@@ -1101,13 +1091,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     byte[] imageBytes = (byte[])angka["FileData"];
                                                     int width = 50;
                                                     int height = 60;
-                                                    Image sourceImage;
-                                                    using (MemoryStream memoryStream = new MemoryStream(imageBytes))
-                                                    {
-                                                        sourceImage = Image.FromStream(memoryStream);
-                                                    }
-                                                    Bitmap resizedImage = new Bitmap(width, height);
-                                                    Graphics graphics = Graphics.FromImage(resizedImage);
+                                                    using MemoryStream memoryStream = new MemoryStream(imageBytes);
+                                                    using Image sourceImage = Image.FromStream(memoryStream);
+                                                    using Bitmap resizedImage = new Bitmap(width, height);
+                                                    using Graphics graphics = Graphics.FromImage(resizedImage);
                                                     graphics.InterpolationMode = InterpolationMode.High;
                                                     graphics.DrawImage(sourceImage, 0, 0, width, height);
                                                     Bitmap bmp1 = resizedImage;
@@ -1116,7 +1103,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     pictId = Convert.ToBase64String(noLogo);
                                                     string confirmT = $"data:image/png;base64,{pictId}";
                                                     stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                        , confirmT + "&download=false"));
+                                                        , confirmT));
 
                                                 }
                                                 else
@@ -1135,13 +1122,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     byte[] imageBytes = (byte[])des["FileData"];
                                                     int width = 50;
                                                     int height = 60;
-                                                    Image sourceImage;
-                                                    using (MemoryStream memoryStream = new MemoryStream(imageBytes))
-                                                    {
-                                                        sourceImage = Image.FromStream(memoryStream);
-                                                    }
-                                                    Bitmap resizedImage = new Bitmap(width, height);
-                                                    Graphics graphics = Graphics.FromImage(resizedImage);
+                                                    using MemoryStream memoryStream = new MemoryStream(imageBytes);
+                                                    using Image sourceImage = Image.FromStream(memoryStream);
+                                                    using Bitmap resizedImage = new Bitmap(width, height);
+                                                    using Graphics graphics = Graphics.FromImage(resizedImage);
                                                     graphics.InterpolationMode = InterpolationMode.High;
                                                     graphics.DrawImage(sourceImage, 0, 0, width, height);
                                                     Bitmap bmp1 = resizedImage;
@@ -1150,7 +1134,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     base64String = Convert.ToBase64String(noLogo);
                                                     string confirmT = $"data:image/png;base64,{base64String}";
                                                     stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                        , confirmT + "&download=false"));
+                                                        , confirmT));
                                                 }
                                             }
 
@@ -1483,6 +1467,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
             catch
             {
+                throw;
             }
         }
 

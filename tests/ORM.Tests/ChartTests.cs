@@ -116,6 +116,7 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 				"5:0:E2 - Bob:Sales head:CC2:J-H2:Green", "6:5:Vacant:Sales clerk:J-S2:CC2:Green", "8:5:Vacant:Field head:CC4:J-H4:black", "10:0:* E3-Cid:Audit head:CC3:J-H3:Green" },
 				boxes.Select(b => string.Join(":", b["id"], b["parent"] == "null" ? "" : b["parent"], b["title"], b["description"], b["Custom1"], b["Custom2"], b["itemTitleColor"].Split('.').Last())));
 			Assert.Equal("/Devt/GetFileData?FileName=ann.png&download=false", boxes[0]["image"]);
+			Assert.Contains("itemTitleColor: primitives.common.Colors.Navy,", script);
 			Assert.False(boxes[1].ContainsKey("image"));
 			Assert.Equal(new[] { "1>3", "1>5", "5>3", "8>6", "10>1" }, connectors.OrderBy(c => c.Length).ThenBy(c => c));
 
@@ -138,13 +139,23 @@ namespace SoldeVex.PriveBex.Business.ORM.Tests
 			foreach (string image in images)
 			{
 				Assert.StartsWith("data:image/png;base64,", image);
-				string data = image.Substring("data:image/png;base64,".Length).Split('&')[0];
+				string data = image.Substring("data:image/png;base64,".Length);
 				using (var bitmap = new Bitmap(new MemoryStream(Convert.FromBase64String(data))))
 					Assert.Equal((50, 60), (bitmap.Width, bitmap.Height));
 			}
-			using (var ann = new Bitmap(new MemoryStream(Convert.FromBase64String(images[0].Substring(22).Split('&')[0]))))
+			using (var ann = new Bitmap(new MemoryStream(Convert.FromBase64String(images[0].Substring(22)))))
 				Assert.Equal(Color.Red.ToArgb(), ann.GetPixel(25, 30).ToArgb());
 			Assert.Contains("new PDFDocument(", script);
+
+			// A photo that is no image fails the chart: Dan's in a unit reached by a reporting line, Cid's in a child unit.
+			Insert("SFILECATALOG", new { FileName = "bad.png", FileData = new byte[] { 1, 2, 3 } });
+			foreach (string employee in new[] { "E4", "E3" })
+			{
+				Query("UPDATE PHRPA0001 SET Picture = CASE EmployeeID WHEN '" + employee + "' THEN 'bad.png' ELSE '' END");
+				var failed = Chart.GenerateItemChart(Day, "", "U1", "T1", true, "H-V", "1", Token);
+				Assert.False(failed.success, employee);
+				Assert.NotEqual("", failed.message.text);
+			}
 		}
 	}
 }
