@@ -150,8 +150,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                 string keyDate8 = keyDate != "" ? keyDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
 
-                List<WhereClause> whereClauses = new List<WhereClause>();
-
                 List<RelStructurePath> RelStructurePath = GetRelStructurePath(rel_structure_code);
 
                 if (RelStructurePath.Count() > 0)

@@ -27,14 +27,14 @@ namespace SoldeVex.PriveBex.Business.ORM
                   ObjectTree objTree, string StartDate, string EndDate)
         {
 
-            StartDate = StartDate != "" ? StartDate : SoldeVex.PriveBex.Core.Util.DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
+            StartDate = StartDate != "" ? StartDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
             EndDate = EndDate != "" ? EndDate : StartDate;
 
             List<ObjectTree> res = new List<ObjectTree>();
 
             List<OrmRelationship> relPos = null;
 
-            List<OrmRelationship> relPosHead = null;
+            List<OrmRelationship> relPosApplicant = null;
 
             List<RelStructurePath> relStructurePaths = RelStructurePath.Where(x => x.ObjectClass == objTree.ObjectType).ToList();
 
@@ -61,7 +61,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                           && x.RelationshipClass == a.RelationObjectClass
                           select x).ToList();
 
-                relPosHead = (from a in relStructurePaths
+                relPosApplicant = (from a in relStructurePaths
                               from x in OrmPosEmp
                               where x.ObjectID == objTree.ObjectId
                               && x.ObjectClass == a.ObjectClass
@@ -94,7 +94,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                        ParObjectType = objTree.ObjectType,
                        StartDate = x.StartDate,
                        EndDate = x.EndDate,
-                       IsHeadPosition = x.PositionHead.ToString() == "1" ? true : false
+                       IsHeadPosition = x.PositionHead == "1"
 
                    }).ToList();
 
@@ -128,11 +128,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                     res.AddRange(query);
                 }
 
-                if (relPosHead.Count > 0)
+                if (relPosApplicant.Count > 0)
                 {
                     var AppMd1 = instance.GetPHRRC0001(StartDate);
 
-                    var query = (from x in relPosHead
+                    var query = (from x in relPosApplicant
                                  from y in AppMd1
                                  where x.RelationshipObject == y.EmployeeID
                                    && y.StartDate.CompareTo(StartDate) <= 0
@@ -177,18 +177,17 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                     if (item.ParObjectType == "O" && item.ObjectType == "P")
                     {
-                        Phrcm0001 catalog = query.Select(x => x).ToList().FirstOrDefault();
+                        Phrcm0001 catalog = query.FirstOrDefault();
 
                         if (item.IsHeadPosition)
                         {
-                            item.IsHeadPosition = true;
                             if (catalog != null)
-                                item.iconCls = catalog.IconHead.ToString();
+                                item.iconCls = catalog.IconHead;
                         }
                         else
                         {
                             if (catalog != null)
-                                item.iconCls = catalog.Icon.ToString();
+                                item.iconCls = catalog.Icon;
 
                         }
 
@@ -215,8 +214,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                     var getCodeEmpStatus = MDPCMEPGENPARAM.FirstOrDefault();
                     string emp_stat_code_terminate = getCodeEmpStatus?.Value1;
 
-                    var MDPCMEPGENPARAMTERMINATE = instance.GetPCMEPGENPARAM("OCCUPIEDRANGEDAYFROMVACANT");
-                    var getDayOccupiedVacant = MDPCMEPGENPARAMTERMINATE.FirstOrDefault();
+                    var MDPCMEPGENPARAMRANGEDAY = instance.GetPCMEPGENPARAM("OCCUPIEDRANGEDAYFROMVACANT");
+                    var getDayOccupiedVacant = MDPCMEPGENPARAMRANGEDAY.FirstOrDefault();
                     string SearchValueDayOccupiedVacant = getDayOccupiedVacant.Value1;
 
                     int dayOccupiedVacant;
@@ -252,7 +251,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             WHERE   Parameter = 'EMPSTATTERMINATECODE'";
 
                     string strError = "";
-                    DataConfigSection config = System.Configuration.ConfigurationManager.GetSection("SolreraDataAccess") as DataConfigSection;
+                    DataConfigSection config = ConfigurationManager.GetSection("SolreraDataAccess") as DataConfigSection;
                     DbParameter[] arg1 = new DbParameter[] { };
                     DbParameter[] outArg = new DbParameter[] { };
 
@@ -261,13 +260,11 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                     if (getData.Count() > 0)
                     {
-                        int i = 0;
                         var result = getData.FirstOrDefault()["Value1"].ToString();
 
                         string[] val = result.Split(',');
-                        i = 0;
 
-                        for (i = 0; i < val.Length; i++)
+                        for (int i = 0; i < val.Length; i++)
                         {
                             if (i == 0)
                             {
@@ -304,7 +301,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                     item.IsVacant = isVacant;
 
-                    //start 233202: cost center tag on Position
+                    //cost center tag on Position
                     item.CostCenter = Instance.GetCostCenter(item.ObjectId, "P", StartDate);
 
                     List<Phrom0006> mD = instance.GetPhrom0006(StartDate, item.ObjectId);
@@ -316,8 +313,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                     if(Job != null){
                          item.Job = string.IsNullOrEmpty(Job) ? "" : Job;
                     }
-                    
-                    //end 233202
 
                 }
             }
@@ -347,13 +342,12 @@ namespace SoldeVex.PriveBex.Business.ORM
             xTableStructures = db.GetTableStructure(tableName).ToList();
 
 
-            UserData user = SoldeVex.PriveBex.Data.Core.UserData.GetByToken(Token);
+            UserData user = UserData.GetByToken(Token);
 
             List<Dictionary<string, object>> MasterData = new List<Dictionary<string, object>>();
             string filter = "";
 
             List<WhereClause> dWhereClause = new List<WhereClause>();
-            dWhereClause.Clear();
             dWhereClause.Add(new WhereClause() { FieldName = "ObjectClass", Operator = WhereClauseOperator.Equal, TargetValue = objectClass });
             dWhereClause.Add(new WhereClause() { FieldName = "Language", Operator = WhereClauseOperator.Equal, TargetValue = user.LangId });
             dWhereClause.Add(new WhereClause() { FieldName = "TableName", Operator = WhereClauseOperator.Equal, TargetValue = tableName });
@@ -417,12 +411,12 @@ namespace SoldeVex.PriveBex.Business.ORM
                 if (!string.IsNullOrWhiteSpace(strError))
                 {
                     Message = GetMessage.GetMessageWithParam("000005", "EN", strError);
-                    throw new Exception(Message.text.ToString());
+                    throw new Exception(Message.text);
                 }
 
                 if (data.Count() > 0)
                 {
-                    data = data.Where(x => x["ObjectClass"].ToString() == objectClass.ToString()).ToList();
+                    data = data.Where(x => x["ObjectClass"].ToString() == objectClass).ToList();
                 }
 
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using SoldeVex.PriveBex.Data.Access;
 using SoldeVex.PriveBex.Data.Core;
-using SoldeVex.PriveBex.Business.ORM;
 using SoldeVex.PriveBex.Core.Util;
 using SoldeVex.PriveBex.Business.AuthorizationObject;
 
@@ -28,7 +27,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                     // empty here.
                     StartDate = StartDate != "" ? StartDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
                     EndDate = EndDate != "" ? EndDate : StartDate;
-                    var whereClause = new List<WhereClause>();
 
                     var rel_structures = GetRelStructurePath(rel_structure_code);
                     if (rel_structures.Count() > 0)
@@ -115,13 +113,13 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 // OrderByDescending is stable, so for class "O" the first sort is
                                 // kept inside equal ObjectType: by type first, then head positions
                                 // before others.
-                                var temp = _nextData.OrderByDescending(a => (a.ObjectType));
+                                var temp = _nextData.OrderByDescending(a => a.ObjectType);
                                 result.AddRange(temp);
                             }
                             else if (@class == "O")
                             {
-                                var temp = _nextData.OrderByDescending(a => (a.IsHeadPosition));
-                                temp = temp.OrderByDescending(a => (a.ObjectType));
+                                var temp = _nextData.OrderByDescending(a => a.IsHeadPosition);
+                                temp = temp.OrderByDescending(a => a.ObjectType);
                                 result.AddRange(temp);
                             }
                             else
@@ -174,7 +172,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 // step has a parent, so it is excluded. What remains are the tops of the tree in
                 // the period.
                 var objectNotAsRoot = ORperiod.Where(z => z.RelationshipClass == first_rel_structure_path.ObjectClass && z.RelationshipDirectory == first_rel_structure_path.RelationDirectory && z.RelationshipType == first_rel_structure_path.RelationType).Select(z => z.RelationshipObject).ToList();
-                OMData = OMData.Where(x => !objectNotAsRoot.Contains(x.ObjectID)).Select(x => x).ToList();
+                OMData = OMData.Where(x => !objectNotAsRoot.Contains(x.ObjectID)).ToList();
             }
             return OMData;
         }
@@ -207,26 +205,26 @@ namespace SoldeVex.PriveBex.Business.ORM
             // Keeps a record whose range holds StartDate, holds EndDate, or lies wholly inside the
             // period. Dates are compared as plain strings, so this only orders correctly while
             // both sides use the same fixed-width date format, e.g. "20240115" against "20240301".
-            OrmObjectDict = OrmObjectDict.Where(a => (((a["StartDate"]).ToString()).CompareTo(StartDate) <= 0 && ((a["EndDate"]).ToString()).CompareTo(StartDate) >= 0) || (((a["StartDate"]).ToString()).CompareTo(EndDate) <= 0 && ((a["EndDate"]).ToString()).CompareTo(EndDate) >= 0) || (((a["StartDate"]).ToString()).CompareTo(StartDate) >= 0 && ((a["EndDate"]).ToString()).CompareTo(EndDate) <= 0));
+            OrmObjectDict = OrmObjectDict.Where(a => (a["StartDate"].ToString().CompareTo(StartDate) <= 0 && a["EndDate"].ToString().CompareTo(StartDate) >= 0) || (a["StartDate"].ToString().CompareTo(EndDate) <= 0 && a["EndDate"].ToString().CompareTo(EndDate) >= 0) || (a["StartDate"].ToString().CompareTo(StartDate) >= 0 && a["EndDate"].ToString().CompareTo(EndDate) <= 0));
 
             if (OrmObjectDict.Count() > 0)
             {
                 foreach (var _dict in OrmObjectDict)
                 {
                     OrmObject _object = new OrmObject();
-                    _object.CompanyID = (_dict)["CompanyID"].ToString();
-                    _object.StartDate = (_dict)["StartDate"].ToString();
-                    _object.EndDate = (_dict)["EndDate"].ToString();
-                    _object.ObjectID = (_dict)["ObjectID"].ToString();
-                    _object.ObjectClass = (_dict)["ObjectClass"].ToString();
-                    _object.ObjectDescription = (_dict)["ObjectDescription"].ToString();
-                    _object.Abbreviation = (_dict)["Abbreviation"].ToString();
-                    _object.Notes = (_dict)["Notes"].ToString();
-                    _object.CreateBy = (_dict)["CreateBy"].ToString();
-                    _object.CreateDate = (_dict)["CreateDate"].ToString();
-                    _object.ChangeBy = (_dict)["ChangeBy"].ToString();
-                    _object.ChangeDate = (_dict)["ChangeDate"].ToString();
-                    _object.PositionHead = (_dict)["PositionHead"].ToString();
+                    _object.CompanyID = _dict["CompanyID"].ToString();
+                    _object.StartDate = _dict["StartDate"].ToString();
+                    _object.EndDate = _dict["EndDate"].ToString();
+                    _object.ObjectID = _dict["ObjectID"].ToString();
+                    _object.ObjectClass = _dict["ObjectClass"].ToString();
+                    _object.ObjectDescription = _dict["ObjectDescription"].ToString();
+                    _object.Abbreviation = _dict["Abbreviation"].ToString();
+                    _object.Notes = _dict["Notes"].ToString();
+                    _object.CreateBy = _dict["CreateBy"].ToString();
+                    _object.CreateDate = _dict["CreateDate"].ToString();
+                    _object.ChangeBy = _dict["ChangeBy"].ToString();
+                    _object.ChangeDate = _dict["ChangeDate"].ToString();
+                    _object.PositionHead = _dict["PositionHead"].ToString();
                     result.Add(_object);
                 }
             }
@@ -297,7 +295,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             // Same overlap test as for objects: a relationship counts if it covers either end of
             // the period or lies inside it. String comparison relies on a shared fixed-width date
             // format.
-            OrmRelationshipDict = OrmRelationshipDict.Where(a => (((a["StartDate"]).ToString()).CompareTo(StartDate) <= 0 && ((a["EndDate"]).ToString()).CompareTo(StartDate) >= 0) || (((a["StartDate"]).ToString()).CompareTo(EndDate) <= 0 && ((a["EndDate"]).ToString()).CompareTo(EndDate) >= 0) || (((a["StartDate"]).ToString()).CompareTo(StartDate) >= 0 && ((a["EndDate"]).ToString()).CompareTo(EndDate) <= 0));
+            OrmRelationshipDict = OrmRelationshipDict.Where(a => (a["StartDate"].ToString().CompareTo(StartDate) <= 0 && a["EndDate"].ToString().CompareTo(StartDate) >= 0) || (a["StartDate"].ToString().CompareTo(EndDate) <= 0 && a["EndDate"].ToString().CompareTo(EndDate) >= 0) || (a["StartDate"].ToString().CompareTo(StartDate) >= 0 && a["EndDate"].ToString().CompareTo(EndDate) <= 0));
 
             if (OrmRelationshipDict.Count() > 0)
             {
@@ -319,10 +317,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                     // Without the parameter row the code is null, so no movement matches it and
                     // only the pension check applies.
                     var movetypeterminate = db.GetData("PCMEPGENPARAM", whereClause).FirstOrDefault();
-                    string movetypeterminatecode = (movetypeterminate)?["Value1"].ToString();
+                    string movetypeterminatecode = movetypeterminate?["Value1"].ToString();
                     whereClause.Clear();
 
-                    var empcode = (_dict)["RelationshipObject"];
+                    var empcode = _dict["RelationshipObject"];
 
 
                     //last movement of employee by period
@@ -375,7 +373,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         if (movetypecsp.Count() > 0)
                         {
                             var _movetypecsp = movetypecsp.FirstOrDefault();
-                            string code_movetypecsp = (_movetypecsp)["Value1"].ToString();
+                            string code_movetypecsp = _movetypecsp["Value1"].ToString();
 
                             //last movement of employee by period
                             whereClause.Add(new WhereClause
@@ -416,20 +414,20 @@ namespace SoldeVex.PriveBex.Business.ORM
                 {
 
                         OrmRelationship _Relationship = new OrmRelationship();
-                        _Relationship.StartDate = (_dict)["StartDate"].ToString();
-                        _Relationship.EndDate = (_dict)["EndDate"].ToString();
-                        _Relationship.ObjectID = (_dict)["ObjectID"].ToString();
-                        _Relationship.ObjectClass = (_dict)["ObjectClass"].ToString();
-                        _Relationship.RelationshipDirectory = (_dict)["RelationshipDirectory"].ToString();
-                        _Relationship.RelationshipType = (_dict)["RelationshipType"].ToString();
-                        _Relationship.Sequence = (_dict)["Sequence"].ToString();
-                        _Relationship.RelationshipClass = (_dict)["RelationshipClass"].ToString();
-                        _Relationship.RelationshipObject = (_dict)["RelationshipObject"].ToString();
-                        _Relationship.Notes = (_dict)["Notes"].ToString();
-                        _Relationship.CreateBy = (_dict)["CreateBy"].ToString();
-                        _Relationship.CreateDate = (_dict)["CreateDate"].ToString();
-                        _Relationship.ChangeBy = (_dict)["ChangeBy"].ToString();
-                        _Relationship.ChangeDate = (_dict)["ChangeDate"].ToString();
+                        _Relationship.StartDate = _dict["StartDate"].ToString();
+                        _Relationship.EndDate = _dict["EndDate"].ToString();
+                        _Relationship.ObjectID = _dict["ObjectID"].ToString();
+                        _Relationship.ObjectClass = _dict["ObjectClass"].ToString();
+                        _Relationship.RelationshipDirectory = _dict["RelationshipDirectory"].ToString();
+                        _Relationship.RelationshipType = _dict["RelationshipType"].ToString();
+                        _Relationship.Sequence = _dict["Sequence"].ToString();
+                        _Relationship.RelationshipClass = _dict["RelationshipClass"].ToString();
+                        _Relationship.RelationshipObject = _dict["RelationshipObject"].ToString();
+                        _Relationship.Notes = _dict["Notes"].ToString();
+                        _Relationship.CreateBy = _dict["CreateBy"].ToString();
+                        _Relationship.CreateDate = _dict["CreateDate"].ToString();
+                        _Relationship.ChangeBy = _dict["ChangeBy"].ToString();
+                        _Relationship.ChangeDate = _dict["ChangeDate"].ToString();
                         result.Add(_Relationship);
                 }
                 }

@@ -18,7 +18,7 @@ namespace SoldeVex.PriveBex.Business.ORM
     /// </summary>
     public partial class ORM
     {
-        #region Contractor
+        #region Key-date children
 
         #region Prom0006
 
@@ -109,8 +109,8 @@ namespace SoldeVex.PriveBex.Business.ORM
             string now8 = keyDate != "" ? keyDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
             // Only paths whose source class equals the node's class decide what counts as a child.
             // A relationship that matches more than one path is returned once per path.
-            var pathes = RelStructurePath.Where(x => x.ObjectClass == objTree.ObjectType).ToList();
-            var childeren = pathes.SelectMany(z => OrmRelationship, (z, x) => new { z, x })
+            var paths = RelStructurePath.Where(x => x.ObjectClass == objTree.ObjectType).ToList();
+            var children = paths.SelectMany(z => OrmRelationship, (z, x) => new { z, x })
                                                                         .Where(a => a.x.ObjectID == objTree.ObjectId
                                                                         && a.x.ObjectClass == objTree.ObjectType
                                                                         && a.x.ObjectClass == a.z.ObjectClass
@@ -121,13 +121,13 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                         .Select(a => a.x)
                                                                         .ToList();
 
-            List<OrmRelationship> headPositionRelExt = null;
             List<OrmRelationship> employeeRelExt = null;
+            List<OrmRelationship> applicantRelExt = null;
             // Only positions carry employee and applicant links. For any other class both lists
             // stay null and are never read.
             if (objTree.ObjectType == "P")
             {
-                headPositionRelExt = pathes.SelectMany(z => OrmPosEmp, (z, x) => new { z, x })
+                employeeRelExt = paths.SelectMany(z => OrmPosEmp, (z, x) => new { z, x })
                                            .Where(a => a.x.ObjectID == objTree.ObjectId
                                                     && a.x.ObjectClass == a.z.ObjectClass
                                                     && a.x.RelationshipDirectory == a.z.RelationDirectory
@@ -136,7 +136,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             .Select(a => a.x)
                                             .ToList();
 
-                employeeRelExt = pathes.SelectMany(z => OrmPosEmp, (z, x) => new { z, x })
+                applicantRelExt = paths.SelectMany(z => OrmPosEmp, (z, x) => new { z, x })
                                        .Where(a => a.x.ObjectID == objTree.ObjectId
                                                 && a.x.ObjectClass == a.z.ObjectClass
                                                 && a.x.RelationshipDirectory == a.z.RelationDirectory
@@ -151,7 +151,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
             // Each relationship is joined to the object master by both ID and class. The class
             // prefix on Id keeps a unit and a position that share a number distinct in the tree.
-            List<ObjectTree> ObjTreeSubOrgUnit = childeren.SelectMany(x => OrmObject, (x, y) => new { x, y })
+            List<ObjectTree> ObjTreeSubOrgUnit = children.SelectMany(x => OrmObject, (x, y) => new { x, y })
                 .Where(a => a.x.RelationshipObject == a.y.ObjectID
                          && a.x.RelationshipClass == a.y.ObjectClass)
                 .Select(a => new ObjectTree
@@ -169,19 +169,19 @@ namespace SoldeVex.PriveBex.Business.ORM
                 ParObjectType = objTree.ObjectType,
                 StartDate = a.y.StartDate,
                 EndDate = a.y.EndDate,
-                IsHeadPosition = a.y.PositionHead.ToString() == "1" ? true : false
+                IsHeadPosition = a.y.PositionHead == "1"
             }).ToList();
 
-            List<ObjectTree> ObjTreeHeadPositionRel = null;
             List<ObjectTree> ObjTreeEmployeeRel = null;
+            List<ObjectTree> ObjTreeApplicantRel = null;
             if (objTree.ObjectType == "P")
             {
-                if (headPositionRelExt.Count > 0)
+                if (employeeRelExt.Count > 0)
                 {
                     // The employee master is loaded only when the position has employee links. Its
                     // rows are then kept only if they are valid on the key date.
                     List<PHRPA0001> Md0001 = instance.GetPHRPA0001(now8);
-                    ObjTreeHeadPositionRel = headPositionRelExt.SelectMany(x => Md0001, (x, y) => new { x, y })
+                    ObjTreeEmployeeRel = employeeRelExt.SelectMany(x => Md0001, (x, y) => new { x, y })
                                 .Where(a => a.x.RelationshipObject == a.y.EmployeeID
                                          && a.y.StartDate.CompareTo(now8) <= 0
                                          && a.y.EndDate.CompareTo(now8) >= 0)
@@ -201,13 +201,13 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 }).ToList();
                     // Employees are appended after the units and positions, so they follow them in
                     // the result.
-                    ObjTreeSubOrgUnit.AddRange(ObjTreeHeadPositionRel);
+                    ObjTreeSubOrgUnit.AddRange(ObjTreeEmployeeRel);
                 }
 
-                if (employeeRelExt.Count > 0)
+                if (applicantRelExt.Count > 0)
                 {
                     List<PHRRC0001> AppMd1 = instance.GetPHRRC0001(now8);
-                    ObjTreeEmployeeRel = employeeRelExt.SelectMany(x => AppMd1, (x, y) => new { x, y })
+                    ObjTreeApplicantRel = applicantRelExt.SelectMany(x => AppMd1, (x, y) => new { x, y })
                                 .Where(a => a.x.RelationshipObject == a.y.EmployeeID
                                          && a.y.StartDate.CompareTo(now8) <= 0
                                          && a.y.EndDate.CompareTo(now8) >= 0)
@@ -226,7 +226,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     EndDate = a.x.EndDate
                                 }).ToList();
                     // Applicants are appended last.
-                    ObjTreeSubOrgUnit.AddRange(ObjTreeEmployeeRel);
+                    ObjTreeSubOrgUnit.AddRange(ObjTreeApplicantRel);
                 }
             }
 
@@ -250,20 +250,19 @@ namespace SoldeVex.PriveBex.Business.ORM
                     // moved to the front at the end.
                     if (item.ParObjectType == "O" && item.ObjectType == "P")
                     {
-                        Phrcm0001 OCL = OCLs.Select(x => x).ToList().FirstOrDefault();
+                        Phrcm0001 OCL = OCLs.FirstOrDefault();
                         if (item.IsHeadPosition)
                         {
-                            item.IsHeadPosition = true;
                             if (OCL != null)
                             {
-                                item.iconCls = OCL.IconHead.ToString();
+                                item.iconCls = OCL.IconHead;
                             }
                         }
                         else
                         {
                             if (OCL != null)
                             {
-                                item.iconCls = OCL.Icon.ToString();
+                                item.iconCls = OCL.Icon;
                             }
                         }
                     }

@@ -32,18 +32,18 @@ namespace SoldeVex.PriveBex.Business.ORM
                                  : SoldeVex.PriveBex.Core.Util.DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
             List<ObjectTreeMPP> lst = new List<ObjectTreeMPP>();
             List<OrmRelationship> lsRelPosToEmp = null;
-            List<OrmRelationship> lsRelPosToHead = null;
+            List<OrmRelationship> lsRelPosToApplicant = null;
 
-            SoldeVex.PriveBex.Business.Budget.MPP MPP = new SoldeVex.PriveBex.Business.Budget.MPP();
+            MPP MPP = new MPP();
 
-            List<RelStructurePath> Md0 = RelStructurePath.Where(x => x.ObjectClass
+            List<RelStructurePath> paths = RelStructurePath.Where(x => x.ObjectClass
                                                     == objTree.ObjectType).ToList();
 
             // This pairs each structure-path rule for the parent's object class with every
             // relationship and keeps only the relationships of this parent that match a rule on
             // direction, type and related class. The result is ordered by Sequence, so child order
             // follows the stored sequence.
-            List<OrmRelationship> Md = (from a in Md0.SelectMany(z => OrmRelationship, (z, x) => new { z, x })
+            List<OrmRelationship> children = (from a in paths.SelectMany(z => OrmRelationship, (z, x) => new { z, x })
                                         where a.x.ObjectID == objTree.ObjectId && a.x.ObjectClass == objTree.ObjectType
                                             && a.x.ObjectClass == a.z.ObjectClass && a.x.RelationshipDirectory == a.z.RelationDirectory
                                             && a.x.RelationshipType == a.z.RelationType && a.x.RelationshipClass == a.z.RelationObjectClass
@@ -57,7 +57,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             {
                 // These are all of this position's relationships from OrmPosEmp that fit one of
                 // the parent's structure-path rules. They are later matched to employee records.
-                lsRelPosToEmp = (from a in Md0.SelectMany(z => OrmPosEmp, (z, x) => new { z, x })
+                lsRelPosToEmp = (from a in paths.SelectMany(z => OrmPosEmp, (z, x) => new { z, x })
                                   where a.x.ObjectID == objTree.ObjectId && a.x.ObjectClass == a.z.ObjectClass
                                       && a.x.RelationshipDirectory == a.z.RelationDirectory && a.x.RelationshipType == a.z.RelationType
                                       && a.x.RelationshipClass == a.z.RelationObjectClass
@@ -66,7 +66,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 // This uses the same join as above, narrowed to formal ("004") relationships from
                 // a position to class "A". The matches are resolved against applicant records
                 // further down.
-                lsRelPosToHead = (from a in Md0.SelectMany(z => OrmPosEmp, (z, x) => new { z, x })
+                lsRelPosToApplicant = (from a in paths.SelectMany(z => OrmPosEmp, (z, x) => new { z, x })
                                  where a.x.ObjectID == objTree.ObjectId && a.x.ObjectClass == a.z.ObjectClass
                                      && a.x.RelationshipDirectory == a.z.RelationDirectory && a.x.RelationshipType == a.z.RelationType
                                      && a.x.RelationshipClass == a.z.RelationObjectClass && a.x.ObjectClass == "P" && a.x.RelationshipType == "004"  //004-Formal
@@ -78,7 +78,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             // Only relationships whose target object exists in OrmObject with the same class
             // become child nodes. A relationship with no matching object is dropped without
             // notice.
-            lst = (from a in Md.SelectMany(x => OrmObject, (x, y) => new { x, y })
+            lst = (from a in children.SelectMany(x => OrmObject, (x, y) => new { x, y })
                    where a.x.RelationshipObject == a.y.ObjectID && a.x.RelationshipClass == a.y.ObjectClass
                    select new ObjectTreeMPP()
                    {
@@ -136,11 +136,11 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                     lst.AddRange(lstEmployee);
                 }
-                if (lsRelPosToHead.Count > 0)
+                if (lsRelPosToApplicant.Count > 0)
                 {
                     List<PHRRC0001> AppMd1 = instance.GetPHRRC0001(now8);
 
-                    var lstApplicant = from a in lsRelPosToHead.SelectMany(x => AppMd1, (x, y) => new { x, y })
+                    var lstApplicant = from a in lsRelPosToApplicant.SelectMany(x => AppMd1, (x, y) => new { x, y })
                                        where a.x.RelationshipObject == a.y.EmployeeID && a.y.StartDate.CompareTo(now8) <= 0
                                             && a.y.EndDate.CompareTo(now8) >= 0
                                        select new ObjectTreeMPP()
@@ -178,8 +178,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 }
                 item.leaf = leaf;
 
-                List<Phrcm0001> lsCata = ObjectCatalog;
-                List<Phrcm0001> tempCata = lsCata.Where(x => x.ObjectClass == item.ObjectType).ToList();
+                List<Phrcm0001> tempCata = ObjectCatalog.Where(x => x.ObjectClass == item.ObjectType).ToList();
                 // If the catalog has no entry for the node's class, no icon is set and
                 // IsHeadPosition keeps its current value.
                 if (tempCata.Count > 0)
@@ -189,21 +188,20 @@ namespace SoldeVex.PriveBex.Business.ORM
                         // nodes always get the plain Icon and are marked as not head.
                         if (item.ParObjectType == "O" && item.ObjectType == "P")
                         {
-                            Phrcm0001 tempCatalogHeadPos = tempCata.Select(x => x).ToList().FirstOrDefault();
+                            Phrcm0001 tempCatalogHeadPos = tempCata.FirstOrDefault();
 
                             if (item.IsHeadPosition)
                             {
-                                item.IsHeadPosition = true;
                                 if (tempCatalogHeadPos != null)
                                 {
-                                  item.iconCls = tempCatalogHeadPos.IconHead.ToString();
+                                  item.iconCls = tempCatalogHeadPos.IconHead;
                                 }
                             }
                             else
                             {
                                 if (tempCatalogHeadPos != null)
                                 {
-                                item.iconCls = tempCatalogHeadPos.Icon.ToString();
+                                item.iconCls = tempCatalogHeadPos.Icon;
                                 }
                             }
                         }
@@ -346,7 +344,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             StartDate = x.StartDate,
                                             EndDate = x.EndDate,
                                             expanded = true,
-                                            iconCls = catalog.Icon.ToString(),                                            
+                                            iconCls = catalog.Icon,                                            
                                             HeadCount = (MPP.MPPHeadCount(sdate, x.ObjectClass, x.ObjectID).Count()).ToString(),
                                             CountVacant = (MPP.MPPVacant(sdate, x.ObjectClass, x.ObjectID).Count()).ToString(),
                                             DraftVacant = (MPP.MPPDraftVacant(sdate, x.ObjectClass, x.ObjectID).Count()).ToString(),
@@ -372,37 +370,23 @@ namespace SoldeVex.PriveBex.Business.ORM
         {
             List<OrmObjectMPP> lsOrmObjectMPP = new List<OrmObjectMPP>();
 
-            IDatabase database = DatabaseFactory.Create();
             string errorMsg = string.Empty;
 
             // Connection settings come from the "SolreraDataAccess" configuration section.
             DataConfigSection config = ConfigurationManager.GetSection("SolreraDataAccess") as DataConfigSection;
             DbAccess dbAccess = new DbAccess(config.DatabaseType, config.Server, config.Database, config.User, config.Password);
 
-            string strdb = config.DatabaseType.ToString();
-            // The nolock hint is SQL Server syntax, so it is cleared for any other database type.
-            string nolock = " WITH (nolock)";
-            string Employee = "P";
-            string Position = "O";
-            if (strdb != "SQLServer")
-            {
-                nolock = "";
-            }
+            string Position = "P";
+            string Organization = "O";
 
             DbParameter[] filterParameters = new DbParameter[] { };
             DbParameter[] parameters = new DbParameter[] { };
 
             // Values are placed straight into the SQL text, so single quotes are doubled first to
-            // keep each literal closed. A null stays null.
-            string safeObjectID = EscapeSqlLiteral(ObjectID);
-            string safeObjectClass = EscapeSqlLiteral(ObjectClass);
-            string safeNow = EscapeSqlLiteral(now);
-        
-            string addWhr = "";
-            if (!string.IsNullOrWhiteSpace(ObjectID))
-            {
-                addWhr = " AND om2.ObjectID = '" + safeObjectID + "'";
-            }
+            // keep each literal closed. A null becomes empty.
+            string safeObjectID = EscapeSqlValue(ObjectID);
+            string safeObjectClass = EscapeSqlValue(ObjectClass);
+            string safeNow = EscapeSqlValue(now);
 
             // @t holds the given organization plus all of its descendant organizations valid on
             // the date. Both the count query and the additional-vacancy query are limited to this
@@ -454,8 +438,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 + "                 ELSE 1"
                                 + "                 END AS Vacant"
                                 + " FROM    PHROM0002 AS om2"
-                                + " LEFT JOIN PHROM0002 AS om2pe ON om2pe.ObjectID = om2.RelationshipObject AND om2pe.ObjectClass = '" + Employee + "' AND om2pe.RelationshipClass = 'E' AND om2pe.StartDate <= '" + safeNow + "'  AND om2pe.EndDate >= '" + safeNow + "'"
-                                + " LEFT JOIN dbo.PHROM0001 AS om1 ON om1.ObjectID = om2.ObjectID AND om1.ObjectClass = '" + Position + "' AND om1.StartDate <= '" + safeNow + "' AND om1.EndDate >= '" + safeNow + "'"
+                                + " LEFT JOIN PHROM0002 AS om2pe ON om2pe.ObjectID = om2.RelationshipObject AND om2pe.ObjectClass = '" + Position + "' AND om2pe.RelationshipClass = 'E' AND om2pe.StartDate <= '" + safeNow + "'  AND om2pe.EndDate >= '" + safeNow + "'"
+                                + " LEFT JOIN dbo.PHROM0001 AS om1 ON om1.ObjectID = om2.ObjectID AND om1.ObjectClass = '" + Organization + "' AND om1.StartDate <= '" + safeNow + "' AND om1.EndDate >= '" + safeNow + "'"
                                 + " WHERE om2.ObjectClass = '" + safeObjectClass + "' AND om2.ObjectID IN ( SELECT DISTINCT * FROM @t )"
                                 + " AND om2.StartDate <= '" + safeNow + "' AND om2.EndDate >= '" + safeNow + "'"
                                 + " ) AS TblVac"
@@ -503,13 +487,6 @@ namespace SoldeVex.PriveBex.Business.ORM
 
             return lsOrmObjectMPP;
 
-        }
-
-        private static string EscapeSqlLiteral(string value)
-        {
-            // Doubling single quotes is the standard SQL escape inside a quoted literal. For
-            // example, O'Neil becomes O''Neil.
-            return value == null ? null : value.Replace("'", "''");
         }
         #endregion
     }

@@ -19,11 +19,10 @@ namespace SoldeVex.PriveBex.Business.ORM
         {
             List<OrmRelationship> relationship = new List<OrmRelationship>();
             List<WhereClause> conds = new List<WhereClause>();
-            string isSibling = "1";
+            string termination = "1";
 
             string keyDateStart = keyStDate != "" ? keyStDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
             string keyDateEnd = keyEnDate != "" ? keyEnDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
-            string sysDate = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
 
             if (!string.IsNullOrEmpty(ObjectID))
             {
@@ -68,7 +67,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             {
                 foreach (var rows in qryraw)
                 {
-                isSibling = "1";
+                termination = "1";
                 if(RelationObjectClass == "E")
                 {
                     conds.Clear();
@@ -85,7 +84,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     var rows_data = db.GetData("PHRPA0002", conds);
                     if(rows_data.Count() != 0)
                     {
-                        isSibling = "0";
+                        termination = "0";
                     }
                     else
                     {
@@ -105,14 +104,14 @@ namespace SoldeVex.PriveBex.Business.ORM
                             rows_data = db.GetData("PHRPA0002", conds);
                             if (rows_data.Count() != 0)
                             {
-                                isSibling = "0";
+                                termination = "0";
                             }
                         }
                         
                     }
                 }
 
-                if (isSibling == "1")
+                if (termination == "1")
                 {
                         OrmRelationship tmp = new OrmRelationship();
                         tmp.StartDate = rows["StartDate"].ToString();
@@ -213,34 +212,18 @@ namespace SoldeVex.PriveBex.Business.ORM
         {
             List<OrmObjectMPP> OrmObject = new List<OrmObjectMPP>();
 
-            IDatabase eLIB = DatabaseFactory.Create();
-
-            string sqlQuery = string.Empty;
+            string error = string.Empty;
 
             DataConfigSection dataConfig = ConfigurationManager.GetSection("SolreraDataAccess") as DataConfigSection;
             DbAccess db = new DbAccess(dataConfig.DatabaseType, dataConfig.Server,
                    dataConfig.Database, dataConfig.User, dataConfig.Password);
 
-            string qry_nolock = dataConfig.DatabaseType.ToString();
-
-            String dbnolock = " WITH (nolock)";
-            if (qry_nolock != "SQLServer")
-            {
-                dbnolock = "";
-            }
-
             DbParameter[] dbParameters = new DbParameter[0];
             DbParameter[] dbParameters1 = new DbParameter[0];
-            var whereClauseiNo = "";
 
-            now = EscapeSqlLiteral(now);
-            ObjectClass = EscapeSqlLiteral(ObjectClass);
-            ObjectID = EscapeSqlLiteral(ObjectID);
-
-            if (!string.IsNullOrWhiteSpace(ObjectID))
-            {
-                whereClauseiNo = " AND om2.ObjectID = '" + ObjectID + "'";
-            }
+            now = EscapeSqlValue(now);
+            ObjectClass = EscapeSqlValue(ObjectClass);
+            ObjectID = EscapeSqlValue(ObjectID);
 
             string queryData = "DECLARE @t TABLE"
                                 + "("
@@ -332,9 +315,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             + " ) AS TblAV ON TblAV.Organization = TblOrg.ObjectID"
                                  + " ) AS TblOrgDetail ";
 
-            var rows = db.ExecuteToDictionary(dbParameters, ref dbParameters1, queryData, ref sqlQuery);
-            if (!string.IsNullOrEmpty(sqlQuery))
-                throw new Exception(sqlQuery);
+            var rows = db.ExecuteToDictionary(dbParameters, ref dbParameters1, queryData, ref error);
+            if (!string.IsNullOrEmpty(error))
+                throw new Exception(error);
             if (rows.Count > 0)
             {
                 foreach (var item in rows)
@@ -383,7 +366,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         StartDate = x.StartDate,
                         EndDate = x.EndDate,
                         expanded = true,
-                        iconCls = iconCls?.Icon.ToString(),
+                        iconCls = iconCls?.Icon,
                         children = child_,
                         leaf = false
                     }).ToList();

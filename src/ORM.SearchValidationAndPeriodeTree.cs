@@ -65,7 +65,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 // filters go through dbParameterValue as parameters. The date range applies to
                 // StartDate only, so an object that started before StartDate is excluded even if
                 // still valid in the range.
-                string jvSql = string.Format(" SELECT * FROM (SELECT * FROM PHROM0001 WITH (NOLOCK) WHERE StartDate >= '{0}' AND StartDate <= '{1}') AS tblr ", EscapeSqlLiteral(StartDate), EscapeSqlLiteral(EndDate));
+                string jvSql = string.Format(" SELECT * FROM (SELECT * FROM PHROM0001 WITH (NOLOCK) WHERE StartDate >= '{0}' AND StartDate <= '{1}') AS tblr ", EscapeSqlValue(StartDate), EscapeSqlValue(EndDate));
                 
                 DbParameter[] dbParameterValue = new DbParameter[0];
                 DbParameter[] dbParameterResult = new DbParameter[0];
@@ -80,7 +80,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     query.Append(jvFormat);
                 }
 
-                SoldeVex.PriveBex.Data.Access.DataConfigSection section = ConfigurationManager.GetSection("SolreraDataAccess") as DataConfigSection;
+                DataConfigSection section = ConfigurationManager.GetSection("SolreraDataAccess") as DataConfigSection;
                 DbAccess access = new DbAccess(section.DatabaseType, section.Server, section.Database, section.User, section.Password);
 
                 var objData = access.ExecuteToDictionary(dbParameterValue, ref dbParameterResult, query.ToString(), ref errorMsg);
@@ -88,8 +88,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                 {
                     // An authorization row with ObjectID "*" grants every object of the class, so
                     // the per-object check is skipped and all rows are kept.
-                    var abcde = orm_auth.Where(x => x["ObjectID"].ToString() == "*").Select(x => x);
-                    if (abcde.Count() > 0)
+                    var withAsterisk = orm_auth.Where(x => x["ObjectID"].ToString() == "*");
+                    if (withAsterisk.Count() > 0)
                     {
                         k = objData.ToList();
                         foreach (Dictionary<string, object> item in objData)
@@ -110,11 +110,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                     {
                         foreach (Dictionary<string, object> item in objData)
                         {
-                            bool lop = false;
+                            bool stop = false;
                             // Each row is checked against the authorization rows within the date
-                            // range and tree structure; lop is required by the call but its value
+                            // range and tree structure; stop is required by the call but its value
                             // is not used here.
-                            bool filter = CekORMAuth(StartDate, EndDate, orm_auth, item, TreeStructCode, ref lop);
+                            bool filter = CekORMAuth(StartDate, EndDate, orm_auth, item, TreeStructCode, ref stop);
                             if (filter)
                             {
                                 k.Add(item);
@@ -184,7 +184,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         StartDate = x.StartDate,
                         EndDate = x.EndDate,
                         expanded = true,
-                        iconCls = Phrcm0001?.Icon.ToString(),
+                        iconCls = Phrcm0001?.Icon,
                         children = child_,
                         leaf = false
                     }).ToList();
@@ -212,11 +212,9 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
             try
             {
-                string today = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
                 // Empty dates default to today in the DB8 date-string form used throughout.
                 keyStartDate = keyStartDate != "" ? keyStartDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
                 keyEndDate = keyEndDate != "" ? keyEndDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
-                var WhereClauses = new List<WhereClause>();
 
                 var RelStructurePaths = GetRelStructurePath(rel_structure_code);
                 if (RelStructurePaths.Count() > 0)
@@ -312,7 +310,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 throw;
             }
@@ -351,7 +349,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     z.RelationshipDirectory == first_rel_structure_path.RelationDirectory &&
                     z.RelationshipType == first_rel_structure_path.RelationType).Select(z => z.RelationshipObject).ToList();
 
-                Root = Root.Where(x => !objectNotAsRoot.Contains(x.ObjectID)).Select(x => x).ToList();
+                Root = Root.Where(x => !objectNotAsRoot.Contains(x.ObjectID)).ToList();
             }
             return Root;
         }

@@ -20,7 +20,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                 try
                 {
                     string now8 = (keyDate != "" ? keyDate : DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now));
-                    List<WhereClause> whGeneral = new List<WhereClause>();
                     var relStructureRoot = GetRelStructurePath(rel_structure_code);
                     if (relStructureRoot.Count() > 0)
                         relStructureRoot = relStructureRoot.Where(x => x.RelationDirectory == "A").ToList();
@@ -108,7 +107,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                         }
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                     throw;
                 }
@@ -140,7 +139,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                  (z.StartDate.CompareTo(now) <= 0 && !(z.EndDate.CompareTo(now) < 0)))
                                                      .Select(z => z.RelationshipObject)
                                                      .ToList();
-                om1 = om1.Where(x => !objectNotAsRoot.Contains(x.ObjectID)).Select(x => x).ToList();
+                om1 = om1.Where(x => !objectNotAsRoot.Contains(x.ObjectID)).ToList();
             }
             return om1;
         }
@@ -171,7 +170,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     StartDate = x.StartDate,
                                     EndDate = x.EndDate,
                                     expanded = true,
-                                    iconCls = iconCls?.Icon.ToString(),
+                                    iconCls = iconCls?.Icon,
                                     children = child,
                                     leaf = false
                                 }).ToList();
@@ -230,10 +229,8 @@ namespace SoldeVex.PriveBex.Business.ORM
 
         public List<Dictionary<string, object>> GetORMAutorization(string ObjectClass, string MenuID, string Token)
         {
-            SolreraResult res = new SolreraResult();
             Token = Token.Replace(' ', '+');
             List<Dictionary<string, object>> authlistORM = new List<Dictionary<string, object>>();
-            res.success = true;
             bool autWeb = true;
             List<WhereClause> configWhere = new List<WhereClause>();
             configWhere.Add(new WhereClause { FieldName = "ConfigName", Operator = WhereClauseOperator.Equals, TargetValue = "SYSAUHTORIZATION" });
@@ -244,17 +241,17 @@ namespace SoldeVex.PriveBex.Business.ORM
                 autWeb = false;
             if (autWeb)
             {
-                SoldeVex.PriveBex.Business.AuthorizationObject.AuthObject _authObject = new AuthObject();
+                AuthObject _authObject = new AuthObject();
                 var lObject = _authObject.ListObjectAuth(MenuID, Token);
-                var objectau = lObject.Where(x => x["ObjectClass"].ToString() == ObjectClass).Select(x => x).ToList();
+                var objectau = lObject.Where(x => x["ObjectClass"].ToString() == ObjectClass).ToList();
                 if (objectau.Count > 0)
                 {
                     #region ObjectID
-                    var withObject = objectau.Where(x => x["FieldName"].ToString() == "ObjectID").Select(x => x);
+                    var withObject = objectau.Where(x => x["FieldName"].ToString() == "ObjectID");
                     if (withObject.Count() > 0)
                     {
-                        var withAsterik = withObject.Where(x => x["Value"].ToString() == "*").Select(x => x);
-                        if (withAsterik.Count() > 0)
+                        var withAsterisk = withObject.Where(x => x["Value"].ToString() == "*");
+                        if (withAsterisk.Count() > 0)
                         {
 
                             Dictionary<string, object> a = new Dictionary<string, object>();
@@ -327,8 +324,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                 var result = db.GetData("PHROM0001", whData);
                 if (result.Count() > 0)
                 {
-                    var withAsterik = authlistORM.Where(x => x["ObjectID"].ToString() == "*").Select(x => x);
-                    if (withAsterik.Count() > 0)
+                    var withAsterisk = authlistORM.Where(x => x["ObjectID"].ToString() == "*");
+                    if (withAsterisk.Count() > 0)
                     {
                         data = result.ToList();
                     }
@@ -336,10 +333,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                     {
                         foreach (var item in result)
                         {
-                            var auAOrm = false;
-                            var auAOrmBool = CekORMAuth(StartDate, EndDate, authlistORM, item, TreeStructCode, ref auAOrm);
+                            var stop = false;
+                            var authorised = CekORMAuth(StartDate, EndDate, authlistORM, item, TreeStructCode, ref stop);
 
-                            if (auAOrmBool == true)
+                            if (authorised)
                             {                               
                                 data.Add(item);
                             }

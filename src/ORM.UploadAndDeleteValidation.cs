@@ -14,7 +14,7 @@ namespace SoldeVex.PriveBex.Business.ORM
     public partial class ORM
     {
 
-        #region Personal Managemrent
+        #region Master Data Upload
 
         /// <summary>
         /// Imports one spreadsheet into tableName row by row. Each row is saved only if the
@@ -24,38 +24,25 @@ namespace SoldeVex.PriveBex.Business.ORM
         public UploadResult UploadORMMDTypeNew(string tableName, string tmpFilePath, string Token, bool forceAction, bool simulate, ref SolreraMessage message)
         {
             string objectClass = "";
-            IDatabase db = DatabaseFactory.Create();
             ArrayList listImportResult = new ArrayList();
             Dictionary<string, object> param = new Dictionary<string, object>();
             Dictionary<string, object> columnType = new Dictionary<string, object>();
 
-            string strSQLData = string.Empty;
             string strSQLDataNew = string.Empty;
-            SolreraResult solreraResult = new SolreraResult();
             UploadResult uploadResult = new UploadResult();
-            solreraResult.success = true;
-            string STARTDATE = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Today);
 
             UserData user = UserData.GetByToken(Token);
             string authStructCode = "";
-            string authObjectClass = "";
             string RelationStructureCode = "";
-            SolreraMessage messageNotFound = new SolreraMessage();
 
             int NoData = 1;
             int countError = 0;
             int countSucces = 0;
             int countWarning = 0;
-            string messageError = "";
-            string MMMessage = "";
-            bool allowContinue = false;
-            string errorCustomMessage = "";
-            List<Dictionary<string, object>> dicList = new List<Dictionary<string, object>>();
             List<WhereClause> whereClause = new List<WhereClause>();
 
             try
             {
-                whereClause.Clear();
                 whereClause.Add(new WhereClause()
                 {
                     FieldName = "TableName",
@@ -101,7 +88,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                     authStructCode = resultDTParam.FirstOrDefault()["Value2"].ToString();
                 }
 
-                List<Dictionary<string, object>> dicListAuthOrganization = new List<Dictionary<string, object>>();
                 string messageByToken = "";
 
                 String file = tmpFilePath;
@@ -122,9 +108,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                     }
                     foreach (DataRow row in dtItemList.Rows)
                     {
-                        allowContinue = false;
-
-                        Dictionary<string, object> dict1 = new Dictionary<string, object>();
                         var dicData = GetData.Instance.ExtractMDDataFromDataRow(tableName, row, param, columnType);
                         var dictFirst = dicData.FirstOrDefault();
                         // Clears param after extraction so the next row starts without values from
@@ -248,7 +231,6 @@ namespace SoldeVex.PriveBex.Business.ORM
             message.type = MessageType.MsgWarning;
             try
             {
-                whereClause.Clear();
                 whereClause.Add(new WhereClause()
                 {
                     FieldName = "RelationshipDirectory",
@@ -312,7 +294,6 @@ namespace SoldeVex.PriveBex.Business.ORM
             // rather than null.
             solreraResult.message = message;
 
-            whereClause.Clear();
             whereClause.Add(new WhereClause()
             {
                 FieldName = "ObjectID",
