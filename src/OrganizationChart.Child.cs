@@ -32,8 +32,8 @@ namespace SoldeVex.PriveBex.Business.ORM
             StringBuilder stringBuilder = new StringBuilder();
             IQueryString queryString = QueryFactory.Get();
             DbParameter[] sqlParameters = null;
-            string organiationLevelQuery = string.Empty;
-            string temp = string.Empty;
+            string query = string.Empty;
+            string queryError = string.Empty;
             string RootData = string.Empty;
             string ChildData = string.Empty;
             string colors = "black";
@@ -140,12 +140,12 @@ namespace SoldeVex.PriveBex.Business.ORM
             // appended before the failure, and files already written stay as they are.
             try
             {
-                organiationLevelQuery = queryString.QueryGetUnitChild(ObjectID, StartDate, EndDate, ref sqlParameters);
-                // The error text comes back through temp. Only an empty temp together with a
-                // non-null DataSet counts as success.
-                DataSet ds = this.db.GetDataSetByQuery(false, organiationLevelQuery, ref temp, sqlParameters);
+                query = queryString.QueryGetUnitChild(ObjectID, StartDate, EndDate, ref sqlParameters);
+                // The error text comes back through queryError. Only an empty queryError together
+                // with a non-null DataSet counts as success.
+                DataSet ds = this.db.GetDataSetByQuery(false, query, ref queryError, sqlParameters);
 
-                if (string.IsNullOrEmpty(temp) && ds != null)
+                if (string.IsNullOrEmpty(queryError) && ds != null)
                 {
                     DataRow[] datas = ds.Tables[0].Select();
                     if (datas.Count() > 0)
@@ -164,13 +164,13 @@ namespace SoldeVex.PriveBex.Business.ORM
                             {
                                 colors = dictionary["Color"].ToString();
                             }
-                            organiationLevelQuery = queryString.QueryGetPositionInUnit(JSONHelper.GetFieldValueAsString(item, "ObjectID"), StartDate, EndDate, ref sqlParameters);
-                            // temp is cleared first so an error from an earlier query does not
-                            // make this one look failed.
-                            temp = string.Empty;
-                            DataSet ds_ = this.db.GetDataSetByQuery(false, organiationLevelQuery, ref temp, sqlParameters);
+                            query = queryString.QueryGetPositionInUnit(JSONHelper.GetFieldValueAsString(item, "ObjectID"), StartDate, EndDate, ref sqlParameters);
+                            // queryError is cleared first so an error from an earlier query does
+                            // not make this one look failed.
+                            queryError = string.Empty;
+                            DataSet ds_ = this.db.GetDataSetByQuery(false, query, ref queryError, sqlParameters);
 
-                            if (string.IsNullOrEmpty(temp) && ds_ != null)
+                            if (string.IsNullOrEmpty(queryError) && ds_ != null)
                             {
                                 // Only the first row flagged PositionHead '1' becomes the head
                                 // node. Other head-flagged rows are not drawn, because the staff
@@ -358,7 +358,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         if (employeeID != "" && titleParam != "Vacant")
                                         {
                                             whereClauses = new List<WhereClause>();
-                                            string pictId = "";
+                                            string photoBase64 = "";
                                             whereClauses.Add(new WhereClause
                                             {
                                                 FieldName = "EmployeeID",
@@ -397,13 +397,13 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 TargetValue = fileNameD
                                             });
                                             IEnumerable<Dictionary<string, object>> dicts = db.GetData("SFILECATALOG", whereClauses);
-                                            Dictionary<string, object> angka = Enumerable.FirstOrDefault(dicts);
+                                            Dictionary<string, object> photoRow = Enumerable.FirstOrDefault(dicts);
                                             // When the named picture is missing from the file
                                             // catalog, the "nophoto.gif" entry from the catalog is
                                             // used instead.
-                                            if (angka != null)
+                                            if (photoRow != null)
                                             {
-                                                byte[] imageBytes = (byte[])angka["FileData"];
+                                                byte[] imageBytes = (byte[])photoRow["FileData"];
                                                 // The picture is drawn stretched to 50×60 whatever
                                                 // the proportions of the source.
                                                 int width = 50;
@@ -414,16 +414,15 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 using Graphics graphics = Graphics.FromImage(resizedImage);
                                                 graphics.InterpolationMode = InterpolationMode.High;
                                                 graphics.DrawImage(sourceImage, 0, 0, width, height);
-                                                Bitmap bmp1 = resizedImage;
                                                 ImageConverter converter = new ImageConverter();
-                                                byte[] noLogo = (byte[])converter.ConvertTo(bmp1, typeof(byte[]));
-                                                pictId = Convert.ToBase64String(noLogo);
+                                                byte[] pngBytes = (byte[])converter.ConvertTo(resizedImage, typeof(byte[]));
+                                                photoBase64 = Convert.ToBase64String(pngBytes);
                                                 // The base64 text goes straight into a quoted script
                                                 // string. Base64 holds no quote or ')' characters,
                                                 // so the later split on ')' is not disturbed.
-                                                string confirmT = $"data:image/png;base64,{pictId}";
+                                                string dataUri = $"data:image/png;base64,{photoBase64}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                    , confirmT));
+                                                    , dataUri));
 
                                             }
                                             else
@@ -437,9 +436,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     Operator = WhereClauseOperator.OperatorEqual,
                                                     TargetValue = photoName
                                                 });
-                                                IEnumerable<Dictionary<string, object>> asd = db.GetData("SFILECATALOG", whereClauses);
-                                                Dictionary<string, object> des = Enumerable.FirstOrDefault(asd);
-                                                byte[] imageBytes = (byte[])des["FileData"];
+                                                IEnumerable<Dictionary<string, object>> noPhotoRows = db.GetData("SFILECATALOG", whereClauses);
+                                                Dictionary<string, object> noPhotoRow = Enumerable.FirstOrDefault(noPhotoRows);
+                                                byte[] imageBytes = (byte[])noPhotoRow["FileData"];
                                                 int width = 50;
                                                 int height = 60;
                                                 using MemoryStream memoryStream = new MemoryStream(imageBytes);
@@ -448,14 +447,13 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 using Graphics graphics = Graphics.FromImage(resizedImage);
                                                 graphics.InterpolationMode = InterpolationMode.High;
                                                 graphics.DrawImage(sourceImage, 0, 0, width, height);
-                                                Bitmap bmp1 = resizedImage;
                                                 ImageConverter converter = new ImageConverter();
-                                                byte[] noLogo = (byte[])converter.ConvertTo(bmp1, typeof(byte[]));
-                                                pictId = Convert.ToBase64String(noLogo);
-                                                base64String = pictId;
-                                                string confirmT = $"data:image/png;base64,{base64String}";
+                                                byte[] pngBytes = (byte[])converter.ConvertTo(resizedImage, typeof(byte[]));
+                                                photoBase64 = Convert.ToBase64String(pngBytes);
+                                                base64String = photoBase64;
+                                                string dataUri = $"data:image/png;base64,{base64String}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                    , confirmT));
+                                                    , dataUri));
                                             }
                                         }
 
@@ -588,7 +586,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         if (employeeID != "" && titleParam != "Vacant")
                                         {
                                             whereClauses = new List<WhereClause>();
-                                            string pictId = "";
+                                            string photoBase64 = "";
                                             whereClauses.Add(new WhereClause
                                             {
                                                 FieldName = "EmployeeID",
@@ -622,10 +620,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 TargetValue = fileNameD
                                             });
                                             IEnumerable<Dictionary<string, object>> dicts = db.GetData("SFILECATALOG", whereClauses);
-                                            Dictionary<string, object> angka = Enumerable.FirstOrDefault(dicts);
-                                            if (angka != null)
+                                            Dictionary<string, object> photoRow = Enumerable.FirstOrDefault(dicts);
+                                            if (photoRow != null)
                                             {
-                                                byte[] imageBytes = (byte[])angka["FileData"];
+                                                byte[] imageBytes = (byte[])photoRow["FileData"];
                                                 int width = 50;
                                                 int height = 60;
                                                 using MemoryStream memoryStream = new MemoryStream(imageBytes);
@@ -634,13 +632,12 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 using Graphics graphics = Graphics.FromImage(resizedImage);
                                                 graphics.InterpolationMode = InterpolationMode.High;
                                                 graphics.DrawImage(sourceImage, 0, 0, width, height);
-                                                Bitmap bmp1 = resizedImage;
                                                 ImageConverter converter = new ImageConverter();
-                                                byte[] noLogo = (byte[])converter.ConvertTo(bmp1, typeof(byte[]));
-                                                pictId = Convert.ToBase64String(noLogo);
-                                                string confirmT = $"data:image/png;base64,{pictId}";
+                                                byte[] pngBytes = (byte[])converter.ConvertTo(resizedImage, typeof(byte[]));
+                                                photoBase64 = Convert.ToBase64String(pngBytes);
+                                                string dataUri = $"data:image/png;base64,{photoBase64}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                    , confirmT));
+                                                    , dataUri));
 
                                             }
                                             else
@@ -654,9 +651,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     Operator = WhereClauseOperator.OperatorEqual,
                                                     TargetValue = photoName
                                                 });
-                                                IEnumerable<Dictionary<string, object>> asd = db.GetData("SFILECATALOG", whereClauses);
-                                                Dictionary<string, object> des = Enumerable.FirstOrDefault(asd);
-                                                byte[] imageBytes = (byte[])des["FileData"];
+                                                IEnumerable<Dictionary<string, object>> noPhotoRows = db.GetData("SFILECATALOG", whereClauses);
+                                                Dictionary<string, object> noPhotoRow = Enumerable.FirstOrDefault(noPhotoRows);
+                                                byte[] imageBytes = (byte[])noPhotoRow["FileData"];
                                                 int width = 50;
                                                 int height = 60;
                                                 using MemoryStream memoryStream = new MemoryStream(imageBytes);
@@ -665,13 +662,12 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 using Graphics graphics = Graphics.FromImage(resizedImage);
                                                 graphics.InterpolationMode = InterpolationMode.High;
                                                 graphics.DrawImage(sourceImage, 0, 0, width, height);
-                                                Bitmap bmp1 = resizedImage;
                                                 ImageConverter converter = new ImageConverter();
-                                                byte[] noLogo = (byte[])converter.ConvertTo(bmp1, typeof(byte[]));
-                                                base64String = Convert.ToBase64String(noLogo);
-                                                string confirmT = $"data:image/png;base64,{base64String}";
+                                                byte[] pngBytes = (byte[])converter.ConvertTo(resizedImage, typeof(byte[]));
+                                                base64String = Convert.ToBase64String(pngBytes);
+                                                string dataUri = $"data:image/png;base64,{base64String}";
                                                 stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                    , confirmT));
+                                                    , dataUri));
                                             }
                                         }
 
@@ -903,7 +899,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                             {
                                 DataRow[] remainingPosition = ds_.Tables[0].Select("PositionHead = '0'");
                                 // Every staff node hangs under the unit's node.
-                                int temp2 = parent_linkTo;
+                                int staffParent = parent_linkTo;
                                 if (remainingPosition != null)
                                 {
                                     foreach (DataRow item1 in remainingPosition)
@@ -1024,7 +1020,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                         // The parent is written before the id here. Property order
                                         // in the object literal makes no difference to the chart.
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
-                                            + "parent: {0},", temp2));
+                                            + "parent: {0},", staffParent));
                                         LastID += 1;
                                         stringBuilder.Append(string.Format("" + Environment.NewLine
                                             + "id:{0},", LastID));
@@ -1051,7 +1047,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                             if (employeeID != "" && titleParam != "Vacant")
                                             {
                                                 whereClauses = new List<WhereClause>();
-                                                string pictId = "";
+                                                string photoBase64 = "";
                                                 whereClauses.Add(new WhereClause
                                                 {
                                                     FieldName = "EmployeeID",
@@ -1085,10 +1081,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     TargetValue = fileNameD
                                                 });
                                                 IEnumerable<Dictionary<string, object>> dicts = db.GetData("SFILECATALOG", whereClauses);
-                                                Dictionary<string, object> angka = Enumerable.FirstOrDefault(dicts);
-                                                if (angka != null)
+                                                Dictionary<string, object> photoRow = Enumerable.FirstOrDefault(dicts);
+                                                if (photoRow != null)
                                                 {
-                                                    byte[] imageBytes = (byte[])angka["FileData"];
+                                                    byte[] imageBytes = (byte[])photoRow["FileData"];
                                                     int width = 50;
                                                     int height = 60;
                                                     using MemoryStream memoryStream = new MemoryStream(imageBytes);
@@ -1097,13 +1093,12 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     using Graphics graphics = Graphics.FromImage(resizedImage);
                                                     graphics.InterpolationMode = InterpolationMode.High;
                                                     graphics.DrawImage(sourceImage, 0, 0, width, height);
-                                                    Bitmap bmp1 = resizedImage;
                                                     ImageConverter converter = new ImageConverter();
-                                                    byte[] noLogo = (byte[])converter.ConvertTo(bmp1, typeof(byte[]));
-                                                    pictId = Convert.ToBase64String(noLogo);
-                                                    string confirmT = $"data:image/png;base64,{pictId}";
+                                                    byte[] pngBytes = (byte[])converter.ConvertTo(resizedImage, typeof(byte[]));
+                                                    photoBase64 = Convert.ToBase64String(pngBytes);
+                                                    string dataUri = $"data:image/png;base64,{photoBase64}";
                                                     stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                        , confirmT));
+                                                        , dataUri));
 
                                                 }
                                                 else
@@ -1117,9 +1112,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                         Operator = WhereClauseOperator.OperatorEqual,
                                                         TargetValue = photoName
                                                     });
-                                                    IEnumerable<Dictionary<string, object>> asd = db.GetData("SFILECATALOG", whereClauses);
-                                                    Dictionary<string, object> des = Enumerable.FirstOrDefault(asd);
-                                                    byte[] imageBytes = (byte[])des["FileData"];
+                                                    IEnumerable<Dictionary<string, object>> noPhotoRows = db.GetData("SFILECATALOG", whereClauses);
+                                                    Dictionary<string, object> noPhotoRow = Enumerable.FirstOrDefault(noPhotoRows);
+                                                    byte[] imageBytes = (byte[])noPhotoRow["FileData"];
                                                     int width = 50;
                                                     int height = 60;
                                                     using MemoryStream memoryStream = new MemoryStream(imageBytes);
@@ -1128,13 +1123,12 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     using Graphics graphics = Graphics.FromImage(resizedImage);
                                                     graphics.InterpolationMode = InterpolationMode.High;
                                                     graphics.DrawImage(sourceImage, 0, 0, width, height);
-                                                    Bitmap bmp1 = resizedImage;
                                                     ImageConverter converter = new ImageConverter();
-                                                    byte[] noLogo = (byte[])converter.ConvertTo(bmp1, typeof(byte[]));
-                                                    base64String = Convert.ToBase64String(noLogo);
-                                                    string confirmT = $"data:image/png;base64,{base64String}";
+                                                    byte[] pngBytes = (byte[])converter.ConvertTo(resizedImage, typeof(byte[]));
+                                                    base64String = Convert.ToBase64String(pngBytes);
+                                                    string dataUri = $"data:image/png;base64,{base64String}";
                                                     stringBuilder.Append(string.Format("" + Environment.NewLine + "image:\"{0}\","
-                                                        , confirmT));
+                                                        , dataUri));
                                                 }
                                             }
 
@@ -1384,11 +1378,11 @@ namespace SoldeVex.PriveBex.Business.ORM
                     }
                 }
 
-                string Second = Child;
+                string childText = Child;
                 // Splits Child into items at each ')'. Item text cannot contain a raw ')' because
                 // EncodeChartText and EncodeScriptString escape it. For example, "\r\nnew A({..}),\r\nnew B({..}),"
                 // becomes "\r\nnew A({..}", ",\r\nnew B({..}" and ",".
-                string[] splittedData = Second.Split((char)41);
+                string[] splittedData = childText.Split(')');
 
                 for (int k = 0; k < splittedData.Count(); k++)
                 {
@@ -1396,16 +1390,16 @@ namespace SoldeVex.PriveBex.Business.ORM
                     // Skips the lone "," left after the final "}),".
                     if (!(splittedData[k] == ","))
                     {
-                        string gg = splittedData[k];
+                        string piece = splittedData[k];
                         // Removes the leading comma that every piece after the first carries from
                         // the previous item's "}),".
-                        gg = gg.Replace("," + Environment.NewLine + "new", Environment.NewLine + "new");
+                        piece = piece.Replace("," + Environment.NewLine + "new", Environment.NewLine + "new");
                         // childTemp outlives this call, so an item whose text is identical to one
                         // already written is not written again.
-                        var whes = childTemp.Where(x => x == gg);
-                        if (whes.Count() <= 0)
+                        var written = childTemp.Where(x => x == piece);
+                        if (written.Count() <= 0)
                         {
-                            childTemp.Add(gg);
+                            childTemp.Add(piece);
 
                             // folder is joined to the file name as-is, so it has to end with a
                             // path separator. For example, "out/" with mainRoot "12" gives
@@ -1419,10 +1413,9 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 {
                                     // An empty first piece still creates the file, but leaves it
                                     // empty.
-                                    if (gg != "")
+                                    if (piece != "")
                                     {
-                                        gg = gg.Replace(Environment.NewLine + "new", Environment.NewLine + "new");
-                                        sw.WriteLine(gg);
+                                        sw.WriteLine(piece);
                                         sw.Close();
                                     }
                                 }
@@ -1433,8 +1426,8 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 // Puts back the ')' removed by the split together with a comma
                                 // between items. The last item in the file never gets its closing
                                 // ')', so whatever reads the file has to supply it.
-                                gg = gg.Replace(Environment.NewLine + "new", "), " + Environment.NewLine + "new");
-                                sw.WriteLine(gg);
+                                piece = piece.Replace(Environment.NewLine + "new", "), " + Environment.NewLine + "new");
+                                sw.WriteLine(piece);
                                 sw.Close();
                             }
 

@@ -24,13 +24,11 @@ namespace SoldeVex.PriveBex.Business.ORM
             if (Staff == "0")
                 boolStaff = false;
 
-            bool boolActive = true;
+            bool reportingLine = true;
 
             string todayDateSTR = DateConverter.Instance.DatetimeToDateStrDB8(DateTime.Now);
             string allContractingText = string.Empty;
-            string allContractingText2 = string.Empty;
 
-            string allContractingText3 = string.Empty;
 
             // param_layer must not be null; it is split on '-' into the values passed down to
             // GetRoot and GetChild.
@@ -49,31 +47,26 @@ namespace SoldeVex.PriveBex.Business.ORM
             }
 
             Random random = new Random();
-            var _xx = random.Next();
+            var randomNumber = random.Next();
             // The file name suffix joins the object id, the current timestamp and a random number,
             // so concurrent requests for the same object do not share a file; the check below
             // rejects ids that would make an invalid file name.
-            string ss = ObjectID + DateConverter.Instance.DatetimeToDateStrDB14(DateTime.Now) + _xx.ToString();
-            if (ss.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
+            string fileSuffix = ObjectID + DateConverter.Instance.DatetimeToDateStrDB14(DateTime.Now) + randomNumber.ToString();
+            if (fileSuffix.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0)
             {
                 result.success = false;
                 result.message.text = "Invalid ObjectID";
                 result.data = "";
                 return result;
             }
-            string otherData1 = folder + "root" + ss + ".js";
+            string rootFile = folder + "root" + fileSuffix + ".js";
 
             // Items already written are remembered per chart.
             childTemp.Clear();
             try
             {
                 List<WhereClause> wheres = new List<WhereClause>();
-                StringBuilder sbColor = new StringBuilder();
 
-                IQueryString queryString = QueryFactory.Get();
-                string OrganizationObjectID = string.Empty;
-                string OrganizationLevel = string.Empty;
-                string OrganizationLevelDesc = string.Empty;
 
                 int level = 0;
 
@@ -112,42 +105,42 @@ namespace SoldeVex.PriveBex.Business.ORM
                 string _OrganizationLevelRoot = string.Empty;
                 // GetRoot fills allContractingText with the root items; if nothing matches, the
                 // text stays empty and the result reports "Root Not Found".
-                GetRoot(StartDate, EndDate, ObjectID, boolStaff, boolActive, data, dataTemplate, dataSetting, ref allContractingText, ref level, ref _AllChild, ref _OrganizationLevelRoot, true, Download, _param_layer, layer);
+                GetRoot(StartDate, EndDate, ObjectID, boolStaff, reportingLine, data, dataTemplate, dataSetting, ref allContractingText, ref level, ref _AllChild, ref _OrganizationLevelRoot, true, Download, _param_layer, layer);
 
                 if (allContractingText != "")
                 {
                     // The file name carries a timestamp and random suffix, so an existing file is
                     // simply kept rather than overwritten.
-                    if (!File.Exists(otherData1))
+                    if (!File.Exists(rootFile))
                     {
 
-                        using (StreamWriter sw1 = File.CreateText(otherData1))
+                        using (StreamWriter sw1 = File.CreateText(rootFile))
                         {
                             sw1.WriteLine("var items = [");
 
                             // A single fragment means the text has no '}' at all, so it is written
                             // as one piece after only the separator replacement.
-                            string[] xx = allContractingText.Split('}');
-                            int jml = xx.Length;
-                            if (jml == 1)
+                            string[] fragments = allContractingText.Split('}');
+                            int fragmentCount = fragments.Length;
+                            if (fragmentCount == 1)
                             {
                                 sw1.WriteLine(allContractingText.Replace("}),", "}"));
                             }
                             else
                             {
-                                string xxx = allContractingText.Replace("}),", "}");
-                                string[] yyy = xxx.Split('}');
-                                for (int index = 0; index < yyy.Length; index++)
+                                string itemsText = allContractingText.Replace("}),", "}");
+                                string[] items = itemsText.Split('}');
+                                for (int index = 0; index < items.Length; index++)
                                 {
-                                    string yy = yyy[index];
-                                    if (index == yyy.Length - 2)//akhir item
+                                    string itemText = items[index];
+                                    if (index == items.Length - 2)//akhir item
                                     {
-                                        sw1.WriteLine(yy + "}");
+                                        sw1.WriteLine(itemText + "}");
                                         continue;
                                     }
-                                    if (yy == "") continue;
+                                    if (itemText == "") continue;
                                     else
-                                        sw1.WriteLine(yy + "}),");
+                                        sw1.WriteLine(itemText + "}),");
                                 }
                             }
 
@@ -161,27 +154,26 @@ namespace SoldeVex.PriveBex.Business.ORM
 
                 if (!string.IsNullOrEmpty(allContractingText))
                 {
-                    // The root text is moved aside so that GetChild starts from an empty buffer,
+                    // The root text is cleared so that GetChild starts from an empty buffer,
                     // and layer goes up by one for the child level.
-                    allContractingText2 = allContractingText;
                     allContractingText = string.Empty;
 
                     string OrganizationLevelRoot = "";
                     layer = layer + 1;
 
-                    GetChild(StartDate, EndDate, ObjectID, 0, boolStaff, boolActive, data, dataTemplate, dataSetting, ref allContractingText, ref OrganizationLevelRoot, ref level, ref _AllChild, ref _OrganizationLevelRoot, Download, _param_layer, layer, ss);
+                    GetChild(StartDate, EndDate, ObjectID, 0, boolStaff, reportingLine, data, dataTemplate, dataSetting, ref allContractingText, ref OrganizationLevelRoot, ref level, ref _AllChild, ref _OrganizationLevelRoot, Download, _param_layer, layer, fileSuffix);
 
                     // GetChild is expected to have written the annotations file for this same run
                     // suffix; if it is absent, ReadAllText throws and the catch reports the
                     // failure with an empty result.
-                    string dataAnnotation = File.ReadAllText(folder + "annotations" + ss + ".js", System.Text.Encoding.UTF8);
-                    string dataRoot = File.ReadAllText(folder + "root" + ss + ".js", System.Text.Encoding.UTF8);
+                    string dataAnnotation = File.ReadAllText(folder + "annotations" + fileSuffix + ".js", System.Text.Encoding.UTF8);
+                    string dataRoot = File.ReadAllText(folder + "root" + fileSuffix + ".js", System.Text.Encoding.UTF8);
 
                     // This rewrites the root file made above, wrapping the items written so far
                     // with the closing bracket and the annotations array; the PDF branch also adds
                     // a script that draws the chart into a document sized to the chart plus
                     // margins.
-                    using (StreamWriter sw = File.CreateText(otherData1))
+                    using (StreamWriter sw = File.CreateText(rootFile))
                     {
                         if (Download)
                         {
@@ -196,7 +188,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                     }
 
                     result.success = true;
-                    result.data = (folder + "root" + ss + ".js");
+                    result.data = (folder + "root" + fileSuffix + ".js");
                 }
                 else
                 {
@@ -214,14 +206,14 @@ namespace SoldeVex.PriveBex.Business.ORM
 
             // This post-processing runs even after an exception, so a partial root file left by a
             // failed run is still rewritten, while result.data stays empty.
-            if (File.Exists(otherData1))
+            if (File.Exists(rootFile))
             {
-                string allContractingText4 = File.ReadAllText(folder + "root" + ss + ".js", System.Text.Encoding.UTF8);
+                string allContractingText4 = File.ReadAllText(folder + "root" + fileSuffix + ".js", System.Text.Encoding.UTF8);
                 // This turns a line break followed by a quote and comma into ")\","; it acts on
                 // the whole file text, both items and annotations.
                 string allContractingText5 = allContractingText4.Replace(Environment.NewLine + "\",", ")\",");
 
-                using (StreamWriter sw = File.CreateText(otherData1))
+                using (StreamWriter sw = File.CreateText(rootFile))
                 {
                     sw.WriteLine(allContractingText5);
                     sw.Close();

@@ -44,7 +44,7 @@ namespace SoldeVex.PriveBex.Business.ORM
             int parentreportline = 0;
             // 99999999 is a sentinel, not an item ID. It stays in place until a parent is found in
             // tempList or the root item is emitted.
-            int styleDD = 99999999;
+            int parentBoxID = 99999999;
             string color = "black";
 
             string title = string.Empty;
@@ -164,7 +164,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                 {
                     var tempObject = tempList.Where(x => x.ObjectID == "O" + ObjectID).ToList().FirstOrDefault();
                     // A unit not yet on the chart hangs under the chart's root box.
-                    styleDD = tempObject != null ? tempObject.ID : 0;
+                    parentBoxID = tempObject != null ? tempObject.ID : 0;
                 }
             }
             try
@@ -220,22 +220,22 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     // 99999999 is the marker for "no parent box found", so this
                                     // item becomes the chart root with id 0 and no parent, and
                                     // every later item in this call hangs under id 0.
-                                    if (styleDD == 99999999)
+                                    if (parentBoxID == 99999999)
                                     {
                                         OrganizationList.Append(string.Format(Environment.NewLine + "id:{0},", 0));
-                                        OrganizationList.Append(string.Format(Environment.NewLine + "parent: null,"));
-                                        styleDD = 0;
+                                        OrganizationList.Append(Environment.NewLine + "parent: null,");
+                                        parentBoxID = 0;
 
                                     }
                                     else
                                     {
                                         // A non-root head box takes the next ID and hangs under
-                                        // the box found in tempList. styleDD then becomes its own
+                                        // the box found in tempList. parentBoxID then becomes its own
                                         // ID, so this unit's staff hang under it.
                                         LastID += 1;
                                         OrganizationList.Append(string.Format(Environment.NewLine + "id:{0},", LastID));
-                                        OrganizationList.Append(string.Format(Environment.NewLine + "parent: {0},", styleDD));
-                                        styleDD = LastID;
+                                        OrganizationList.Append(string.Format(Environment.NewLine + "parent: {0},", parentBoxID));
+                                        parentBoxID = LastID;
                                     }
                                     // layer_type holds one placement flag per nesting depth,
                                     // indexed by temp_looping. "V" stacks this box's children
@@ -294,7 +294,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
 
                                             var qactemployee = db.GetData("PHRPA0002", wc).FirstOrDefault();
-                                            if (qactemployee != null && (from c in qactemployee select c).Count() > 0)
+                                            if (qactemployee != null && qactemployee.Count > 0)
                                             {
 
                                                 wc.Clear();
@@ -303,7 +303,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 wc.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = qActing["EmployeeID"].ToString() });
 
                                                 var qActing1 = db.GetData("PHRPA0001", wc).FirstOrDefault();
-                                                if (qActing1 != null && (from c in qActing1 select c).Count() > 0)
+                                                if (qActing1 != null && qActing1.Count > 0)
                                                 {
                                                     // The leading "* " marks an acting holder, and the
                                                     // ID and name are joined by "-" without spaces. The
@@ -368,7 +368,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 // aspect ratio is not kept.
                                                 int thumbnailWidth = 50;
                                                 int thumbnailHeight = 60;
-                                                Bitmap bmp;
                                                 using MemoryStream ms = new MemoryStream(fileContent);
                                                 using Image img = Image.FromStream(ms);
 
@@ -376,11 +375,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 using Graphics graphic = Graphics.FromImage(bitmap);
                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
-                                                bmp = bitmap;
 
 
                                                 ImageConverter converter = new ImageConverter();
-                                                byte[] img_byte = (byte[])converter.ConvertTo(bmp, typeof(byte[]));
+                                                byte[] img_byte = (byte[])converter.ConvertTo(bitmap, typeof(byte[]));
                                                 _img_base64 = Convert.ToBase64String(img_byte);
                                                 string format = "data:image/png;base64,";
                                                 string image_show = format + _img_base64;
@@ -397,7 +395,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 byte[] fileContent = (byte[])image_empty["FileData"];
                                                 int thumbnailWidth = 50;
                                                 int thumbnailHeight = 60;
-                                                Bitmap bmp;
                                                 using MemoryStream ms = new MemoryStream(fileContent);
                                                 using Image img = Image.FromStream(ms);
 
@@ -405,11 +402,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 using Graphics graphic = Graphics.FromImage(bitmap);
                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
-                                                bmp = bitmap;
 
 
                                                 ImageConverter converter = new ImageConverter();
-                                                byte[] img_byte = (byte[])converter.ConvertTo(bmp, typeof(byte[]));
+                                                byte[] img_byte = (byte[])converter.ConvertTo(bitmap, typeof(byte[]));
                                                 _img_base64_empty = Convert.ToBase64String(img_byte);
                                                 string format = "data:image/png;base64,";
                                                 string image_show = format + _img_base64_empty;
@@ -609,19 +605,19 @@ namespace SoldeVex.PriveBex.Business.ORM
                                 else
                                 {
                                     OrganizationList.Append(Environment.NewLine + "new primitives.orgdiagram.ItemConfig({");
-                                    if (styleDD == 99999999)
+                                    if (parentBoxID == 99999999)
                                     {
                                         OrganizationList.Append(string.Format(Environment.NewLine + "id:{0},", 0));
-                                        OrganizationList.Append(string.Format(Environment.NewLine + "parent: null,"));
-                                        styleDD = 0;
+                                        OrganizationList.Append(Environment.NewLine + "parent: null,");
+                                        parentBoxID = 0;
 
                                     }
                                     else
                                     {
                                         LastID += 1;
                                         OrganizationList.Append(string.Format(Environment.NewLine + "id:{0},", LastID));
-                                        OrganizationList.Append(string.Format(Environment.NewLine + "parent: {0},", styleDD));
-                                        styleDD = LastID;
+                                        OrganizationList.Append(string.Format(Environment.NewLine + "parent: {0},", parentBoxID));
+                                        parentBoxID = LastID;
                                     }
                                     if (temp_looping < layer_type.Count())
                                     {
@@ -666,7 +662,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
 
                                             var qactemployee = db.GetData("PHRPA0002", wc).FirstOrDefault();
-                                            if (qactemployee != null && (from c in qactemployee select c).Count() > 0)
+                                            if (qactemployee != null && qactemployee.Count > 0)
                                             {
 
                                                 wc.Clear();
@@ -675,7 +671,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 wc.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = qActing["EmployeeID"].ToString() });
 
                                                 var qActing1 = db.GetData("PHRPA0001", wc).FirstOrDefault();
-                                                if (qActing1 != null && (from c in qActing1 select c).Count() > 0)
+                                                if (qActing1 != null && qActing1.Count > 0)
                                                 {
                                                     title = "* " + qActing["EmployeeID"].ToString() + "-" + qActing1["FullName"].ToString();
                                                     EmployeeID = qActing["EmployeeID"].ToString();
@@ -718,7 +714,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 byte[] fileContent = (byte[])image["FileData"];
                                                 int thumbnailWidth = 50;
                                                 int thumbnailHeight = 60;
-                                                Bitmap bmp;
                                                 using MemoryStream ms = new MemoryStream(fileContent);
                                                 using Image img = Image.FromStream(ms);
 
@@ -726,11 +721,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 using Graphics graphic = Graphics.FromImage(bitmap);
                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
-                                                bmp = bitmap;
 
 
                                                 ImageConverter converter = new ImageConverter();
-                                                byte[] img_byte = (byte[])converter.ConvertTo(bmp, typeof(byte[]));
+                                                byte[] img_byte = (byte[])converter.ConvertTo(bitmap, typeof(byte[]));
                                                 _img_base64 = Convert.ToBase64String(img_byte);
                                                 string format = "data:image/png;base64,";
                                                 string image_show = format + _img_base64;
@@ -747,7 +741,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 byte[] fileContent = (byte[])image_empty["FileData"];
                                                 int thumbnailWidth = 50;
                                                 int thumbnailHeight = 60;
-                                                Bitmap bmp;
                                                 using MemoryStream ms = new MemoryStream(fileContent);
                                                 using Image img = Image.FromStream(ms);
 
@@ -755,11 +748,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                 using Graphics graphic = Graphics.FromImage(bitmap);
                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
-                                                bmp = bitmap;
 
 
                                                 ImageConverter converter = new ImageConverter();
-                                                byte[] img_byte = (byte[])converter.ConvertTo(bmp, typeof(byte[]));
+                                                byte[] img_byte = (byte[])converter.ConvertTo(bitmap, typeof(byte[]));
                                                 _img_base64_empty = Convert.ToBase64String(img_byte);
                                                 string format = "data:image/png;base64,";
                                                 string image_show = format + _img_base64_empty;
@@ -867,7 +859,7 @@ namespace SoldeVex.PriveBex.Business.ORM
 
 
                                                             var qactemployee = db.GetData("PHRPA0002", wc).FirstOrDefault();
-                                                            if (qactemployee != null && (from c in qactemployee select c).Count() > 0)
+                                                            if (qactemployee != null && qactemployee.Count > 0)
                                                             {
 
                                                                 wc.Clear();
@@ -876,7 +868,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 wc.Add(new WhereClause() { FieldName = "EmployeeID", Operator = WhereClauseOperator.Equal, TargetValue = qActing["EmployeeID"].ToString() });
 
                                                                 var qActing1 = db.GetData("PHRPA0001", wc).FirstOrDefault();
-                                                                if (qActing1 != null && (from c in qActing1 select c).Count() > 0)
+                                                                if (qActing1 != null && qActing1.Count > 0)
                                                                 {
                                                                     title = "* " + qActing["EmployeeID"].ToString() + "-" + qActing1["FullName"].ToString();
                                                                 }
@@ -894,10 +886,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                     Custom5Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom5S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom5S) : JSONHelper.GetFieldValueAsString(dEmp, Custom5S);
                                                     Custom6Text = string.IsNullOrEmpty(JSONHelper.GetFieldValueAsString(dEmp, Custom6S)) ? JSONHelper.GetFieldValueAsString(dataRoot, Custom6S) : JSONHelper.GetFieldValueAsString(dEmp, Custom6S);
                                                     OrganizationList.Append(Environment.NewLine + "new primitives.orgdiagram.ItemConfig({");
-                                                    // Staff boxes all hang under styleDD, the head box's
+                                                    // Staff boxes all hang under parentBoxID, the head box's
                                                     // ID or 0 for the root. Each takes the next LastID,
                                                     // written here as a quoted string.
-                                                    OrganizationList.Append(string.Format(Environment.NewLine + "parent: {0},", styleDD));
+                                                    OrganizationList.Append(string.Format(Environment.NewLine + "parent: {0},", parentBoxID));
                                                     LastID += 1;
                                                     OrganizationList.Append(string.Format(Environment.NewLine + "id:\"{0}\",", LastID));
 
@@ -929,7 +921,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 byte[] fileContent = (byte[])image["FileData"];
                                                                 int thumbnailWidth = 50;
                                                                 int thumbnailHeight = 60;
-                                                                Bitmap bmp;
                                                                 using MemoryStream ms = new MemoryStream(fileContent);
                                                                 using Image img = Image.FromStream(ms);
 
@@ -937,11 +928,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 using Graphics graphic = Graphics.FromImage(bitmap);
                                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
-                                                                bmp = bitmap;
 
 
                                                                 ImageConverter converter = new ImageConverter();
-                                                                byte[] img_byte = (byte[])converter.ConvertTo(bmp, typeof(byte[]));
+                                                                byte[] img_byte = (byte[])converter.ConvertTo(bitmap, typeof(byte[]));
                                                                 _img_base64 = Convert.ToBase64String(img_byte);
                                                                 string format = "data:image/png;base64,";
                                                                 string image_show = format + _img_base64;
@@ -958,7 +948,6 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 byte[] fileContent = (byte[])image_empty["FileData"];
                                                                 int thumbnailWidth = 50;
                                                                 int thumbnailHeight = 60;
-                                                                Bitmap bmp;
                                                                 using MemoryStream ms = new MemoryStream(fileContent);
                                                                 using Image img = Image.FromStream(ms);
 
@@ -966,11 +955,10 @@ namespace SoldeVex.PriveBex.Business.ORM
                                                                 using Graphics graphic = Graphics.FromImage(bitmap);
                                                                 graphic.InterpolationMode = InterpolationMode.High;
                                                                 graphic.DrawImage(img, 0, 0, thumbnailWidth, thumbnailHeight);
-                                                                bmp = bitmap;
 
 
                                                                 ImageConverter converter = new ImageConverter();
-                                                                byte[] img_byte = (byte[])converter.ConvertTo(bmp, typeof(byte[]));
+                                                                byte[] img_byte = (byte[])converter.ConvertTo(bitmap, typeof(byte[]));
                                                                 _img_base64_empty = Convert.ToBase64String(img_byte);
                                                                 string format = "data:image/png;base64,";
                                                                 string image_show = format + _img_base64_empty;
@@ -1118,7 +1106,7 @@ namespace SoldeVex.PriveBex.Business.ORM
                                     // Without staff boxes, a reporting line to a staff position
                                     // ends on its unit's box.
                                     foreach (var dEmp in dsPosition.Tables[0].Select(otherRoot))
-                                        tempList.Add(new OrgChartContract { ObjectID = "P" + JSONHelper.GetFieldValueAsString(dEmp, "ObjectID"), ID = styleDD });
+                                        tempList.Add(new OrgChartContract { ObjectID = "P" + JSONHelper.GetFieldValueAsString(dEmp, "ObjectID"), ID = parentBoxID });
                                 }
 
                                 // This call's connectors are added to those nested calls stored.
