@@ -1,5 +1,4 @@
 using SoldeVex.PriveBex.Core.Application.Message;
-using SoldeVex.PriveBex.Core.Util;
 using SoldeVex.PriveBex.Data.Access;
 using SoldeVex.PriveBex.Data.Core;
 using SoldeVex.PriveBex.Data.Element;
